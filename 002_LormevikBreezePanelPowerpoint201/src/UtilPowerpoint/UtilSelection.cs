@@ -1,0 +1,42 @@
+using System;
+using System.Linq;
+using Microsoft.Office.Interop.PowerPoint;
+
+namespace Lormevik.BreezePanel.Powerpoint2013.UtilPowerpoint
+{
+    public static class UtilSelection
+    {
+        // Methods
+        public static string GetTextSelection()
+        {
+            string text = string.Empty;
+            try
+            {
+                text = Globals.ThisAddIn.Application.ActiveWindow.Selection.TextRange.Text;
+            }
+            catch (Exception)
+            {
+            }
+            if (!string.IsNullOrEmpty(text))
+            {
+                if (text.Contains('.'))
+                {
+                    int index = text.IndexOf('.');
+                    text = text.Substring(0, index);
+                }
+                if (text.Contains("\r"))
+                {
+                    int num2 = text.IndexOf("\r", StringComparison.CurrentCulture);
+                    text = text.Substring(0, num2);
+                }
+            }
+            return text;
+        }
+
+        public static bool IsTextSelected()
+        {
+            string text = Globals.ThisAddIn.Application.ActiveWindow.Selection.TextRange.Text;
+            return (text != string.Empty);
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Lormevik.BreezePanel.AddIn
+{
+    /// <summary>
+    /// Webbrowser navigate error handler
+    /// </summary>
+    public delegate void WebBrowserNavigateErrorEventHandler(object sender, WebBrowserNavigateErrorEventArgs e);
+}

@@ -1,0 +1,6 @@
+namespace Lormevik.BreezePanel.Word2007
+{
+    partial class ThisAddIn
+    {
+    }
+}

@@ -1,0 +1,59 @@
+using Lormevik.BreezePanel.Excel2013;
+using Lormevik.BreezePanel.Shared;
+using Lormevik.BreezePanel.Shared.Constants;
+using Microsoft.Office.Interop.Excel;
+
+namespace Lormevik.BreezePanel.Excel2013.UtilExcel
+{
+  public static class UtilProtection
+  {
+    public static void ProtectDocument( bool requireSave )
+    {
+      UtilProtection.ProtectDocument( Globals.ThisAddIn.Application.ActiveWorkbook, requireSave );
+    }
+
+    public static void ProtectDocument( Workbook document, bool requireSave )
+    {
+      try
+      {
+        object Password = Passwords.DocumentProtectionPassword;
+        object schema = true;
+        object UserInterface = true;
+
+        // Protection is applied only to workbooks that already have a password; others are left
+        // unchanged.
+        if ( document.HasPassword )
+        {
+          // Protects structure and windows with the shared password. With UserInterface set,
+          // macros can still change the workbook.
+          document.Protect( Password, schema, UserInterface );
+          if ( requireSave )
+            Globals.ThisAddIn.SaveRequired = true;
+        }
+      }
+      catch ( System.Exception e )
+      {
+        BreezeLogHelper.Error( e );
+      }
+    }
+
+    public static void UnProtectDocument()
+    {
+      try
+      {
+        // Unprotects only password-bearing workbooks, always marking a save as required; errors
+        // are logged, not rethrown.
+        if ( Globals.ThisAddIn.Application.ActiveWorkbook.HasPassword )
+        {
+          object Password = Passwords.DocumentProtectionPassword;
+          Globals.ThisAddIn.Application.ActiveWorkbook.Unprotect( Password );
+          Globals.ThisAddIn.SaveRequired = true;
+        }
+      }
+      catch ( System.Exception e )
+      {
+        BreezeLogHelper.Error( e );
+      }
+    }
+  }
+}
