@@ -7,6 +7,7 @@ using System.Text;
 using System.Windows.Forms;
 using Lormevik.Breeze.Encrypt;
 using Lormevik.BreezePanel.Shared;
+using Lormevik.BreezePanel.Powerpoint2007;
 
 namespace Lormevik.BreezePanel.Excel2010
 {
