@@ -69,6 +69,17 @@ namespace Lormevik.BreezePanel.Tests
         }
 
         [Fact]
+        public void AllocationRangeRules()
+        {
+            Assert.Equal("Sheet1", BreezeUtil.FormatWorksheetName("Sheet1"));
+            Assert.Equal("'My ''Q1'' data'", BreezeUtil.FormatWorksheetName("My 'Q1' data"));
+            Assert.Equal(string.Empty, BreezeUtil.ValidateRangeAddress("$A$1:$C$4"));
+            Assert.NotEqual(string.Empty, BreezeUtil.ValidateRangeAddress("$A$1:$B$2,$D$4"));
+            Assert.Equal(string.Empty, BreezeUtil.ValidateHeaderRangeAddress("$A$1:$C$1"));
+            Assert.NotEqual(string.Empty, BreezeUtil.ValidateHeaderRangeAddress("$A$1:$C$2"));
+        }
+
+        [Fact]
         public void OfficeVersionIsEmptyWithoutOffice()
         {
             Assert.Equal(string.Empty, OfficeVersion.GetOfficeApplicationVersion(OfficeVersion.OfficeComponent.Word));
