@@ -1,3 +1,5 @@
+using System.Linq;
+
 namespace Lormevik.BreezePanel.Shared
 {
     /// <summary>
@@ -48,7 +50,7 @@ namespace Lormevik.BreezePanel.Shared
 
         private static string RowOf(string cell)
         {
-            return cell.TrimStart('$', 'A', 'B', 'C', 'D', 'E', 'F', 'G', 'H', 'I', 'J', 'K', 'L', 'M', 'N', 'O', 'P', 'Q', 'R', 'S', 'T', 'U', 'V', 'W', 'X', 'Y', 'Z').TrimStart('$');
+            return new string(cell.Where(char.IsDigit).ToArray());
         }
     }
 }
