@@ -81,6 +81,25 @@ namespace Lormevik.BreezePanel.Excel2010
             }
         }
 
+        private void ThisAddIn_Startup(object sender, EventArgs e)
+        {
+            _fileMgr = new UtilFileManager();
+            Application.WorkbookBeforeClose += new Excel.AppEvents_WorkbookBeforeCloseEventHandler(Application_WorkbookBeforeClose);
+            Application.WorkbookBeforeSave += new Excel.AppEvents_WorkbookBeforeSaveEventHandler(Application_WorkbookBeforeSave);
+            Application.WorkbookOpen += new Excel.AppEvents_WorkbookOpenEventHandler(Application_DocumentOpen);
+            AddWorkbookActivateEventHandler();
+        }
+
+        public void AddWorkbookActivateEventHandler()
+        {
+            Application.WorkbookActivate += new Excel.AppEvents_WorkbookActivateEventHandler(Application_WorkbookActivate);
+        }
+
+        public void RemoveWorkbookActivateEventHandler()
+        {
+            Application.WorkbookActivate -= new Excel.AppEvents_WorkbookActivateEventHandler(Application_WorkbookActivate);
+        }
+
         private void ThisAddIn_Shutdown(object sender, EventArgs e)
         {
             if (_fileMgr != null)
@@ -613,89 +632,5 @@ namespace Lormevik.BreezePanel.Excel2010
         }
 
         #endregion
-    }
-}
-namespace Lormevik.BreezePanel.Excel2010.UtilExcel
-{
-/// <summary>
-/// Applies and removes workbook protection with a password from `Constants`, acting only on
-/// workbooks whose `HasPassword` is true, and records in `SaveRequired` that the change still needs
-/// saving.
-/// </summary>
-public static class UtilProtection
-    {
-        /// <summary>
-        /// Applies the two-argument overload to whichever workbook is active.
-        /// </summary>
-        public static void ProtectDocument(bool requireSave)
-        {
-            ProtectDocument(Globals.ThisAddIn.Application.ActiveWorkbook, requireSave);
-        }
-
-        public static void ProtectDocument(Microsoft.Office.Interop.Excel.Workbook document, bool requireSave)
-        {
-            try
-            {
-                object password = Constants.Passwords.DocumentProtectionPassword;
-                object structure = true;
-                object windows = true;
-
-                // Workbooks without `HasPassword` are left untouched, and `SaveRequired` is not
-                // set for them.
-                if (document.HasPassword)
-                {
-                    // Locks both the workbook structure and its windows; any failure is logged and
-                    // not rethrown.
-                    document.Protect(password, structure, windows);
-
-                    if (requireSave)
-                    {
-                        Globals.ThisAddIn.SaveRequired = true;
-                    }
-                }
-            }
-            catch (Exception ex)
-            {
-                BreezeLogHelper.Error(ex);
-            }
-        }
-
-        public static void UnProtectDocument()
-        {
-            try
-            {
-                if (Globals.ThisAddIn.Application.ActiveWorkbook.HasPassword)
-                {
-                    object password = Constants.Passwords.DocumentProtectionPassword;
-                    Globals.ThisAddIn.Application.ActiveWorkbook.Unprotect(password);
-                    // Unlike protecting, unprotecting always sets `SaveRequired`, so closing or
-                    // activating afterwards goes through the unsaved-changes handling.
-                    Globals.ThisAddIn.SaveRequired = true; // setting to true so we save this back to the original book
-                }
-            }
-            catch (Exception ex)
-            {
-                BreezeLogHelper.Error(ex);
-            }
-        }
-
-        public static bool IsDocumentProtected()
-        {
-            try
-            {
-                // Getting the VSTO wrapper or reading its properties can fail on a workbook that
-                // is not yet editable; any such failure becomes an exception whose message asks
-                // the user to enable editing.
-                Microsoft.Office.Tools.Excel.Workbook workbook = Globals.ThisAddIn.Application.ActiveWorkbook.GetVstoObject();
-                if (workbook.HasPassword)
-                  return true;
-            }
-            catch (Exception)
-            {
-              throw new Exception("Please enable editing on the current document in order to use this functionality");
-            }
-
-            return false;
-        }
     }
 }

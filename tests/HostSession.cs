@@ -1,0 +1,85 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using DocumentFormat.OpenXml;
+using DocumentFormat.OpenXml.Packaging;
+using X = DocumentFormat.OpenXml.Spreadsheet;
+
+namespace Lormevik.BreezePanel.Tests
+{
+    /// <summary>
+    /// Starts an add-in in the host program from stubs/ with its own home folder (for the saved settings) and types
+    /// commands into it, as a user would.
+    /// </summary>
+    public class HostSession
+    {
+        public readonly string Folder = Path.Combine(Path.GetTempPath(), "breeze-test-" + Guid.NewGuid().ToString("N"));
+
+        public HostSession() { Directory.CreateDirectory(Folder); }
+
+        public string Run(string addIn, string file, params string[] commands)
+        {
+            string bin = AppDomain.CurrentDomain.BaseDirectory;
+            var start = new ProcessStartInfo("mono", "--debug \"" + Path.Combine(bin, "Host.exe") + "\" \"" + Path.Combine(bin, addIn) + "\""
+                + (file == null ? "" : " \"" + file + "\""))
+            {
+                UseShellExecute = false,
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true,
+                WorkingDirectory = Folder
+            };
+            start.EnvironmentVariables["HOME"] = Folder;
+            start.EnvironmentVariables.Remove("XDG_CONFIG_HOME");
+            start.EnvironmentVariables.Remove("XDG_DATA_HOME");
+            using (var host = Process.Start(start))
+            {
+                var error = host.StandardError.ReadToEndAsync();
+                foreach (string command in commands) host.StandardInput.WriteLine(command);
+                host.StandardInput.Close();
+                string output = host.StandardOutput.ReadToEnd();
+                if (!host.WaitForExit(60000)) host.Kill();
+                return output + error.Result;
+            }
+        }
+
+        /// <summary>A workbook with the given cells on Sheet1 (and a Data sheet), optionally a Breeze document
+        /// (a "Project ID" content type property) and saved with a password to modify it.</summary>
+        public string Workbook(string name, string projectId = null, bool password = false, params string[] cells)
+        {
+            string path = Path.Combine(Folder, name);
+            using (var document = SpreadsheetDocument.Create(path, SpreadsheetDocumentType.Workbook))
+            {
+                var part = document.AddWorkbookPart();
+                var sheets = new X.Sheets();
+                foreach (string sheetName in new[] { "Sheet1", "Data" })
+                {
+                    var sheetPart = part.AddNewPart<WorksheetPart>();
+                    var data = new X.SheetData();
+                    if (sheetName == "Sheet1")
+                        for (int i = 0; i + 1 < cells.Length; i += 2)
+                        {
+                            string reference = cells[i];
+                            var row = new X.Row { RowIndex = uint.Parse(new string(reference.Where(char.IsDigit).ToArray())) };
+                            row.Append(new X.Cell(new X.InlineString(new X.Text(cells[i + 1]))) { CellReference = reference, DataType = X.CellValues.InlineString });
+                            data.Append(row);
+                        }
+                    sheetPart.Worksheet = new X.Worksheet(data);
+                    sheets.Append(new X.Sheet { Name = sheetName, SheetId = (uint)sheets.Count() + 1, Id = part.GetIdOfPart(sheetPart) });
+                }
+                part.Workbook = new X.Workbook();
+                if (password) part.Workbook.Append(new X.FileSharing { UserName = "breeze", ReservationPassword = "CBEB" });
+                part.Workbook.Append(sheets);
+                if (projectId != null)
+                {
+                    var xml = part.AddCustomXmlPart(CustomXmlPartType.CustomXml);
+                    using (var writer = new StreamWriter(xml.GetStream(FileMode.Create)))
+                        writer.Write("<p:properties xmlns:p=\"http://schemas.microsoft.com/office/2006/metadata/properties\"><documentManagement>"
+                            + "<Project_x0020_ID>" + projectId + "</Project_x0020_ID></documentManagement></p:properties>");
+                }
+            }
+            return path;
+        }
+    }
+}
