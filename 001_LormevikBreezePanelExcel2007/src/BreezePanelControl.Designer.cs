@@ -1,3 +1,5 @@
+using Lormevik.BreezePanel.Powerpoint2007;
+
 namespace Lormevik.BreezePanel.Excel2007
 {
     partial class BreezePanelControl

@@ -6,6 +6,7 @@ using Lormevik.Breeze.Encrypt;
 using Lormevik.BreezePanel.Shared.Constants;
 using Lormevik.BreezePanel.Excel2007.Objects;
 using Lormevik.BreezePanel.Excel2007.UtilExcel;
+using Lormevik.BreezePanel.Powerpoint2007;
 using System.Drawing.Imaging;
 using System.Net.Security;
 using System.Runtime.InteropServices;

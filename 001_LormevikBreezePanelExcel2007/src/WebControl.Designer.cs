@@ -1,3 +1,5 @@
+using BetterWebBrowser = Lormevik.BreezePanel.Excel2010.BetterWebBrowser;
+
 namespace Lormevik.BreezePanel.Excel2007
 {
     partial class WebControl

@@ -10,9 +10,7 @@ using Microsoft.Office.Interop.Excel;
 using Lormevik.BreezePanel.Excel2007.Objects;
 using Lormevik.BreezePanel.Excel2007.UtilExcel;
 using Lormevik.BreezePanel.Shared;
-using Lormevik.BreezePanel.Shared.RemoteObjects;
-using Lormevik.BreezePanel.Shared.Rest;
-using Lormevik.BreezePanel.Shared.SharePoint;
+using WebBrowserNavigateErrorEventArgs = Lormevik.BreezePanel.Excel2010.WebBrowserNavigateErrorEventArgs;
 using Lormevik.Breeze.Encrypt;
 
 namespace Lormevik.BreezePanel.Excel2007

@@ -102,7 +102,7 @@ namespace Microsoft.Office.Interop.Excel
 
     public class WorksheetFunction
     {
-        public double CountA(object Arg1)
+        public double CountA(object Arg1, params object[] more)
         {
             var range = (Range)Arg1;
             return range.Worksheet.Values.Count(v => v.Value != null && range.Contains(v.Key.Item1, v.Key.Item2));
