@@ -1,4 +1,5 @@
 using Lormevik.BreezePanel.Shared;
+using BetterWebBrowser = Lormevik.BreezePanel.Excel2010.BetterWebBrowser;
 
 namespace Lormevik.BreezePanel.Excel2013
 {

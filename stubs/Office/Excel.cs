@@ -17,6 +17,8 @@ using X = DocumentFormat.OpenXml.Spreadsheet;
 
 namespace Microsoft.Office.Interop.Excel
 {
+    using XlRange = Microsoft.Office.Interop.Excel.Range;
+
     public enum XlReferenceStyle { xlA1 = 1, xlR1C1 = -4150 }
 
     public delegate void AppEvents_WorkbookBeforeCloseEventHandler(Workbook Wb, ref bool Cancel);
@@ -372,7 +374,7 @@ namespace Microsoft.Office.Interop.Excel
     {
         internal const int MaxRows = 1048576, MaxColumns = 16384;
         internal readonly Dictionary<Tuple<int, int>, object> Values = new Dictionary<Tuple<int, int>, object>();
-        internal Range Selection;
+        internal XlRange Selection;
 
         internal Worksheet(Workbook workbook, string name)
         {
@@ -385,16 +387,16 @@ namespace Microsoft.Office.Interop.Excel
         public Workbook Parent { get; private set; }
         public string Name { get; set; }
         public Shapes Shapes { get; private set; }
-        public Range Cells { get { return new Range(this, new List<Area> { new Area(1, 1, MaxRows, MaxColumns) }); } }
+        public XlRange Cells { get { return new XlRange(this, new List<Area> { new Area(1, 1, MaxRows, MaxColumns) }); } }
 
         /// <summary>The first cell of the selection.</summary>
-        internal Range ActiveCell
+        internal XlRange ActiveCell
         {
-            get { var a = Selection.Areas[0]; return new Range(this, new List<Area> { new Area(a.Top, a.Left, a.Top, a.Left) }); }
+            get { var a = Selection.Areas[0]; return new XlRange(this, new List<Area> { new Area(a.Top, a.Left, a.Top, a.Left) }); }
         }
 
         /// <summary>An address such as "A1", "$A$1:$B$2", "A1,C3" or "'My sheet'!A1"; one that names another sheet or no cells throws.</summary>
-        public Range get_Range(object Cell1, object Cell2 = null)
+        public XlRange get_Range(object Cell1, object Cell2 = null)
         {
             string address = Cell2 is string ? Cell1 + ":" + Cell2 : Convert.ToString(Cell1);
             int bang = address.LastIndexOf('!');
@@ -410,12 +412,15 @@ namespace Microsoft.Office.Interop.Excel
             {
                 string[] corners = part.Split(':');
                 if (corners.Length > 2) throw new COMException("Exception from HRESULT: 0x800A03EC");
-                var first = Range.ParseCell(corners[0]);
-                var last = Range.ParseCell(corners[corners.Length - 1]);
+                var first = Microsoft.Office.Interop.Excel.Range.ParseCell(corners[0]);
+                var last = Microsoft.Office.Interop.Excel.Range.ParseCell(corners[corners.Length - 1]);
                 areas.Add(new Area(Math.Min(first.Item1, last.Item1), Math.Min(first.Item2, last.Item2), Math.Max(first.Item1, last.Item1), Math.Max(first.Item2, last.Item2)));
             }
-            return new Range(this, areas);
+            return new XlRange(this, areas);
         }
+
+        /// <summary>The indexed property form of get_Range.</summary>
+        public RangeProperty Range { get { return new RangeProperty(this); } }
 
         public void Activate() { Parent.Active = this; }
 
@@ -424,6 +429,13 @@ namespace Microsoft.Office.Interop.Excel
             Parent.Activate();
             Activate();
         }
+    }
+
+    public class RangeProperty
+    {
+        private readonly Worksheet worksheet;
+        internal RangeProperty(Worksheet worksheet) { this.worksheet = worksheet; }
+        public Range this[object Cell1, object Cell2 = null] { get { return worksheet.get_Range(Cell1, Cell2); } }
     }
 
     internal struct Area
@@ -497,6 +509,9 @@ namespace Microsoft.Office.Interop.Excel
             }
         }
 
+        /// <summary>The indexed property form of get_Address.</summary>
+        public AddressProperty Address { get { return new AddressProperty(this); } }
+
         public string get_Address(object RowAbsolute = null, object ColumnAbsolute = null, XlReferenceStyle ReferenceStyle = XlReferenceStyle.xlA1,
             object External = null, object RelativeTo = null)
         {
@@ -553,6 +568,18 @@ namespace Microsoft.Office.Interop.Excel
             var letters = new StringBuilder();
             for (int c = column; c > 0; c = (c - 1) / 26) letters.Insert(0, (char)('A' + (c - 1) % 26));
             return (columnAbsolute ? "$" : "") + letters + (rowAbsolute ? "$" : "") + row;
+        }
+    }
+
+    public class AddressProperty
+    {
+        private readonly Range range;
+        internal AddressProperty(Range range) { this.range = range; }
+
+        public string this[object RowAbsolute = null, object ColumnAbsolute = null, XlReferenceStyle ReferenceStyle = XlReferenceStyle.xlA1,
+            object External = null, object RelativeTo = null]
+        {
+            get { return range.get_Address(RowAbsolute, ColumnAbsolute, ReferenceStyle, External, RelativeTo); }
         }
     }
 

@@ -2,6 +2,7 @@ using Lormevik.BreezePanel.Excel2013;
 using Lormevik.BreezePanel.Shared;
 using Lormevik.BreezePanel.Shared.Constants;
 using Microsoft.Office.Interop.Excel;
+using Microsoft.Office.Tools.Excel.Extensions;
 
 namespace Lormevik.BreezePanel.Excel2013.UtilExcel
 {
@@ -54,6 +55,24 @@ namespace Lormevik.BreezePanel.Excel2013.UtilExcel
       {
         BreezeLogHelper.Error( e );
       }
+    }
+
+    /// <summary>
+    /// As in the other Excel add-ins: any failure reading the workbook asks the user to enable editing.
+    /// </summary>
+    public static bool IsDocumentProtected()
+    {
+      try
+      {
+        if ( Globals.ThisAddIn.Application.ActiveWorkbook.GetVstoObject().HasPassword )
+          return true;
+      }
+      catch ( System.Exception )
+      {
+        throw new System.Exception( "Please enable editing on the current document in order to use this functionality" );
+      }
+
+      return false;
     }
   }
 }
