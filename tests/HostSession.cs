@@ -4,6 +4,8 @@ using System.IO;
 using System.Linq;
 using DocumentFormat.OpenXml;
 using DocumentFormat.OpenXml.Packaging;
+using A = DocumentFormat.OpenXml.Drawing;
+using P = DocumentFormat.OpenXml.Presentation;
 using X = DocumentFormat.OpenXml.Spreadsheet;
 
 namespace Lormevik.BreezePanel.Tests
@@ -71,6 +73,38 @@ namespace Lormevik.BreezePanel.Tests
                 part.Workbook = new X.Workbook();
                 if (password) part.Workbook.Append(new X.FileSharing { UserName = "breeze", ReservationPassword = "CBEB" });
                 part.Workbook.Append(sheets);
+                if (projectId != null)
+                {
+                    var xml = part.AddCustomXmlPart(CustomXmlPartType.CustomXml);
+                    using (var writer = new StreamWriter(xml.GetStream(FileMode.Create)))
+                        writer.Write("<p:properties xmlns:p=\"http://schemas.microsoft.com/office/2006/metadata/properties\"><documentManagement>"
+                            + "<Project_x0020_ID>" + projectId + "</Project_x0020_ID></documentManagement></p:properties>");
+                }
+            }
+            return path;
+        }
+
+        /// <summary>A presentation with one slide a text, each in a text box named "Text", optionally a Breeze document.</summary>
+        public string Presentation(string name, string projectId, params string[] slides)
+        {
+            string path = Path.Combine(Folder, name);
+            using (var document = PresentationDocument.Create(path, PresentationDocumentType.Presentation))
+            {
+                var part = document.AddPresentationPart();
+                var ids = new P.SlideIdList();
+                uint id = 256;
+                foreach (string text in slides)
+                {
+                    var slidePart = part.AddNewPart<SlidePart>();
+                    slidePart.Slide = new P.Slide(new P.CommonSlideData(new P.ShapeTree(
+                        new P.NonVisualGroupShapeProperties(new P.NonVisualDrawingProperties { Id = 1, Name = "" }, new P.NonVisualGroupShapeDrawingProperties(), new P.ApplicationNonVisualDrawingProperties()),
+                        new P.GroupShapeProperties(),
+                        new P.Shape(new P.NonVisualShapeProperties(new P.NonVisualDrawingProperties { Id = 2, Name = "Text" }, new P.NonVisualShapeDrawingProperties(), new P.ApplicationNonVisualDrawingProperties()),
+                            new P.ShapeProperties(new A.Transform2D(new A.Offset { X = 12700 * 10, Y = 12700 * 20 }, new A.Extents { Cx = 12700 * 300, Cy = 12700 * 50 })),
+                            new P.TextBody(new A.BodyProperties(), new A.Paragraph(new A.Run(new A.Text(text))))))));
+                    ids.Append(new P.SlideId { Id = id++, RelationshipId = part.GetIdOfPart(slidePart) });
+                }
+                part.Presentation = new P.Presentation(ids, new P.SlideSize { Cx = 12192000, Cy = 6858000 });
                 if (projectId != null)
                 {
                     var xml = part.AddCustomXmlPart(CustomXmlPartType.CustomXml);

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 using Lormevik.Breeze.Encrypt;
+using Lormevik.BreezePanel.Powerpoint2007;
 
 namespace Lormevik.BreezePanel.Powerpoint2013
 {

@@ -32,6 +32,11 @@ namespace Lormevik.BreezePanel.Powerpoint2013
     [System.Diagnostics.DebuggerNonUserCode, System.CodeDom.Compiler.GeneratedCode("Microsoft.VisualStudio.Tools.Office.ProgrammingModel.dll", "11.0.0.0")]
     internal sealed class ThisRibbonCollection : Microsoft.Office.Tools.Ribbon.RibbonCollectionBase
     {
+        internal ThisRibbonCollection(Microsoft.Office.Tools.Ribbon.RibbonFactory factory)
+            : base(factory)
+        {
+        }
+
         /// <summary>
         /// Typed access to the ribbon held by this collection.
         /// </summary>

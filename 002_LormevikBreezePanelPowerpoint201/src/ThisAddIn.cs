@@ -23,6 +23,12 @@ namespace Lormevik.BreezePanel.Powerpoint2013
 
         #region powerpoint events..
 
+        private void ThisAddIn_Startup(object sender, System.EventArgs e)
+        {
+            _fileMgr = new BreezePanel.Powerpoint2013.Objects.UtilFileManager();
+            Application.AfterPresentationOpen += new PowerPoint.EApplication_AfterPresentationOpenEventHandler(Application_AfterPresentationOpen);
+        }
+
         private void ThisAddIn_Shutdown(object sender, System.EventArgs e)
         {
             if (_fileMgr != null)
@@ -65,7 +71,7 @@ namespace Lormevik.BreezePanel.Powerpoint2013
         }
 
         //This is called from OnDocumentOpen, and event method is called before System.Windows.Forms.WebBrowser is created
-        //If panel control is not created manually, AssemblyVersion method in WebControl.Designer.cs is not invoken from js which is causing
+        //If panel control is not created manually, AssemblyVersion method in WebControl.cs is not invoken from js which is causing
         //infinte Spinner
         public void LoadBreezePanelControl()
         {

@@ -14,6 +14,7 @@ using Microsoft.Office.Tools;
 using Microsoft.Office.Tools.Ribbon;
 using Microsoft.VisualStudio.Tools.Applications.Runtime;
 using Excel = Microsoft.Office.Interop.Excel;
+using PowerPoint = Microsoft.Office.Interop.PowerPoint;
 
 namespace Office.Host
 {
@@ -68,7 +69,8 @@ namespace Office.Host
             // As the VSTO runtime: create the add-in, hand it the application, start it, then build its ribbons.
             Type type = assembly.GetTypes().First(t => t.IsDefined(typeof(StartupObjectAttribute), false));
             application = Activator.CreateInstance(type.GetField("Application", Members).FieldType);
-            addIn = Activator.CreateInstance(type);
+            var vsto4 = type.GetConstructor(new[] { typeof(Factory), typeof(IServiceProvider) });
+            addIn = vsto4 == null ? Activator.CreateInstance(type) : vsto4.Invoke(new object[] { new Factory(), this });
             var entryPoint = (IEntryPoint)addIn;
             entryPoint.Initialize(this);
             entryPoint.InitializeDataBindings();
@@ -184,6 +186,30 @@ namespace Office.Host
             string[] words = line.Split(new[] { ' ' }, 2);
             string rest = words.Length > 1 ? words[1].Trim() : string.Empty;
             var excel = application as Excel.Application;
+            var powerPoint = application as PowerPoint.Application;
+            if (powerPoint != null) switch (words[0])
+            {
+                case "doc":
+                    return PowerPoint.StandIn.Describe(powerPoint);
+                case "select":
+                {
+                    string[] parts = rest.Split(new[] { ' ' }, 2);
+                    PowerPoint.StandIn.Select(powerPoint, int.Parse(parts[0]), parts.Length > 1 ? parts[1] : null);
+                    return "ok";
+                }
+                case "open":
+                    powerPoint.Presentations.Open(Path.GetFullPath(rest));
+                    return "ok";
+                case "new":
+                    powerPoint.Presentations.Add();
+                    return "ok";
+                case "close":
+                    powerPoint.ActivePresentation.Close();
+                    return "ok";
+                case "save":
+                case "activate":
+                    return "error: " + words[0] + " is not modelled for presentations";
+            }
             switch (words[0])
             {
                 case "ribbon":
@@ -289,6 +315,7 @@ namespace Office.Host
             if (state != shownPanes) Write("task pane: " + (state.Length == 0 ? "none shown" : state));
             shownPanes = state;
             if (application is Excel.Application) view.Text = Excel.StandIn.Describe((Excel.Application)application);
+            if (application is PowerPoint.Application) view.Text = PowerPoint.StandIn.Describe((PowerPoint.Application)application);
         }
 
         private Control FindControl(string name)

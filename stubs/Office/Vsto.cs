@@ -98,6 +98,29 @@ namespace Microsoft.Office.Tools
         public void Dispose() { }
     }
 
+    /// <summary>The VSTO 4 add-in: created with the runtime's factory and services, started as AddIn is.</summary>
+    public class AddInBase : AddIn
+    {
+        public AddInBase(Factory factory, IServiceProvider serviceProvider, string primaryCookie, string identifier)
+            : base(primaryCookie, identifier)
+        {
+        }
+    }
+
+    /// <summary>What VSTO 4 add-ins create their task panes and ribbons through.</summary>
+    public class Factory
+    {
+        private readonly Microsoft.Office.Tools.Ribbon.RibbonFactory ribbonFactory = new Microsoft.Office.Tools.Ribbon.RibbonFactory();
+
+        public CustomTaskPaneCollection CreateCustomTaskPaneCollection(IHostItemProvider hostItemProvider, IServiceProvider serviceProvider,
+            string primaryCookie, string identifier, object containerComponent)
+        {
+            return new CustomTaskPaneCollection(hostItemProvider, serviceProvider, primaryCookie, containerComponent, identifier);
+        }
+
+        public Microsoft.Office.Tools.Ribbon.RibbonFactory GetRibbonFactory() { return ribbonFactory; }
+    }
+
     /// <summary>A task pane: the host shows the visible ones beside the document.</summary>
     public class CustomTaskPane
     {
@@ -221,6 +244,26 @@ namespace Microsoft.Office.Tools.Ribbon
         {
             if (Load != null) Load(this, new RibbonUIEventArgs());
         }
+    }
+
+    /// <summary>A ribbon of VSTO 4, whose controls come from the factory.</summary>
+    public class RibbonBase : OfficeRibbon
+    {
+        protected RibbonBase(RibbonFactory factory) { Factory = factory; }
+        public RibbonFactory Factory { get; private set; }
+    }
+
+    public class RibbonFactory
+    {
+        public RibbonTab CreateRibbonTab() { return new RibbonTab(); }
+        public RibbonGroup CreateRibbonGroup() { return new RibbonGroup(); }
+        public RibbonButton CreateRibbonButton() { return new RibbonButton(); }
+    }
+
+    /// <summary>The ribbons of a VSTO 4 add-in, by type.</summary>
+    public class RibbonCollectionBase : RibbonReadOnlyCollection
+    {
+        protected RibbonCollectionBase(RibbonFactory factory) { }
     }
 
     /// <summary>The ribbons the runtime created, by type.</summary>
