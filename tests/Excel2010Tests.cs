@@ -54,6 +54,20 @@ namespace Lormevik.BreezePanel.Tests
         }
 
         [Fact]
+        public void LoggingOutReturnsToTheServerOnlyLoginAndForgetsTheUser()
+        {
+            string output = session.Run(AddIn, null, "ribbon btnBreeze", "set textBoxServer http://breeze.test", "click buttonSignIn",
+                "call OnLoginFailed noCredentials", "set textBoxUsername ann", "set textBoxPassword secret", "click buttonSignIn",
+                "call OnLoginSuccess false", "call OnLoginFailed \"You have logged out\"", "pane");
+            Assert.Contains("labelLoginError: You have logged out", output);
+            Assert.DoesNotContain("textBoxUsername", After(output, "pane"));
+
+            string again = session.Run(AddIn, null, "ribbon btnBreeze", "pane");
+            Assert.Contains("textBoxServer: http://breeze.test", again);
+            Assert.DoesNotContain("textBoxUsername", again);
+        }
+
+        [Fact]
         public void TrustedProvidersAreListedAndOneThatIsNotFormsNeedsOnlyTheServer()
         {
             string providers = EncryptionManager.EncryptSHA512("adfs|Company ADFS|https://sts.test|urn:breeze;forms|Breeze users|x|y");
@@ -68,7 +82,7 @@ namespace Lormevik.BreezePanel.Tests
         [Fact]
         public void PanelInformationDescribesTheWorkbookAndTheSelection()
         {
-            string book = session.Workbook("Plan.xlsx", null, false, "A1", "Total.sum", "B2", "R&D\rnext");
+            string book = session.Workbook("Plan.xlsx", null, false, "A1", "Total.sum", "B2", "R&D_x000D_next");
             string output = Run(book, "call AssemblyVersion", "call GetAddinType", "call GetDocumentUrl", "call GetWordCount", "call GetTextSelection",
                 "select B2", "call GetTextSelection", "select A1:B2", "call GetTextSelection", "call AdjustTaskPaneWidth 400", "new", "call GetDocumentUrl");
             Assert.Contains("> call AssemblyVersion\n=> 1.0.0.0", output);
@@ -76,7 +90,7 @@ namespace Lormevik.BreezePanel.Tests
             Assert.Contains("=> " + book, output);
             Assert.Contains("> call GetWordCount\n=> 2", output);
             Assert.Contains("> call GetTextSelection\n=> Total\n> select B2", output);
-            Assert.Contains("> call GetTextSelection\n=> RD\n", output);
+            Assert.Contains("> call GetTextSelection\n=> RD\n>", output);
             Assert.Contains("> select A1:B2\nok\n> call GetTextSelection\n=> Total\n", output);
             Assert.Contains("task pane: Breeze Panel (400)", output);
             Assert.EndsWith("> call GetDocumentUrl\n=> \n", output);

@@ -42,7 +42,8 @@ namespace Lormevik.BreezePanel.Tests
                 host.StandardInput.Close();
                 string output = host.StandardOutput.ReadToEnd();
                 if (!host.WaitForExit(60000)) host.Kill();
-                return output + error.Result;
+                // Mono's notes on standard error (such as X locale warnings) are left out; a crash is kept.
+                return output + (error.Result.Contains("Exception") ? error.Result : string.Empty);
             }
         }
 

@@ -303,13 +303,19 @@ namespace Microsoft.Office.Interop.Excel
             return workbook;
         }
 
+        /// <summary>Characters that XML cannot hold as they are (a carriage return) stand in the file as _xHHHH_.</summary>
+        private static string Unescape(string text)
+        {
+            return Regex.Replace(text, "_x([0-9A-Fa-f]{4})_", m => ((char)Convert.ToInt32(m.Groups[1].Value, 16)).ToString());
+        }
+
         private static object ReadCell(X.Cell cell, List<string> shared)
         {
-            if (cell.InlineString != null) return cell.InlineString.InnerText;
+            if (cell.InlineString != null) return Unescape(cell.InlineString.InnerText);
             if (cell.CellValue == null) return null;
             string text = cell.CellValue.Text;
             var type = cell.DataType == null ? X.CellValues.Number : cell.DataType.Value;
-            if (type == X.CellValues.SharedString) return shared[int.Parse(text)];
+            if (type == X.CellValues.SharedString) return Unescape(shared[int.Parse(text)]);
             if (type == X.CellValues.Boolean) return text == "1";
             if (type == X.CellValues.Number) return double.Parse(text, CultureInfo.InvariantCulture);
             return text;
@@ -353,7 +359,7 @@ namespace Microsoft.Office.Interop.Excel
             if (value is bool) return new X.Cell(new X.CellValue((bool)value ? "1" : "0")) { CellReference = reference, DataType = X.CellValues.Boolean };
             if (value is double || value is int)
                 return new X.Cell(new X.CellValue(Convert.ToDouble(value).ToString(CultureInfo.InvariantCulture))) { CellReference = reference };
-            return new X.Cell(new X.InlineString(new X.Text(value.ToString()))) { CellReference = reference, DataType = X.CellValues.InlineString };
+            return new X.Cell(new X.InlineString(new X.Text(value.ToString().Replace("\r", "_x000D_")))) { CellReference = reference, DataType = X.CellValues.InlineString };
         }
     }
 
