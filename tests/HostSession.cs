@@ -74,13 +74,7 @@ namespace Lormevik.BreezePanel.Tests
                 part.Workbook = new X.Workbook();
                 if (password) part.Workbook.Append(new X.FileSharing { UserName = "breeze", ReservationPassword = "CBEB" });
                 part.Workbook.Append(sheets);
-                if (projectId != null)
-                {
-                    var xml = part.AddCustomXmlPart(CustomXmlPartType.CustomXml);
-                    using (var writer = new StreamWriter(xml.GetStream(FileMode.Create)))
-                        writer.Write("<p:properties xmlns:p=\"http://schemas.microsoft.com/office/2006/metadata/properties\"><documentManagement>"
-                            + "<Project_x0020_ID>" + projectId + "</Project_x0020_ID></documentManagement></p:properties>");
-                }
+                if (projectId != null) WriteProjectId(part.AddCustomXmlPart(CustomXmlPartType.CustomXml), projectId);
             }
             return path;
         }
@@ -106,15 +100,17 @@ namespace Lormevik.BreezePanel.Tests
                     ids.Append(new P.SlideId { Id = id++, RelationshipId = part.GetIdOfPart(slidePart) });
                 }
                 part.Presentation = new P.Presentation(ids, new P.SlideSize { Cx = 12192000, Cy = 6858000 });
-                if (projectId != null)
-                {
-                    var xml = part.AddCustomXmlPart(CustomXmlPartType.CustomXml);
-                    using (var writer = new StreamWriter(xml.GetStream(FileMode.Create)))
-                        writer.Write("<p:properties xmlns:p=\"http://schemas.microsoft.com/office/2006/metadata/properties\"><documentManagement>"
-                            + "<Project_x0020_ID>" + projectId + "</Project_x0020_ID></documentManagement></p:properties>");
-                }
+                if (projectId != null) WriteProjectId(part.AddCustomXmlPart(CustomXmlPartType.CustomXml), projectId);
             }
             return path;
+        }
+
+        /// <summary>The "Project ID" content type property that makes a document a Breeze document.</summary>
+        private static void WriteProjectId(CustomXmlPart xml, string projectId)
+        {
+            using (var writer = new StreamWriter(xml.GetStream(FileMode.Create)))
+                writer.Write("<p:properties xmlns:p=\"http://schemas.microsoft.com/office/2006/metadata/properties\"><documentManagement>"
+                    + "<Project_x0020_ID>" + projectId + "</Project_x0020_ID></documentManagement></p:properties>");
         }
     }
 }

@@ -290,15 +290,7 @@ namespace Microsoft.Office.Interop.Excel
                 }
                 var sharing = part.Workbook.FileSharing;
                 workbook.HasPassword = workbook.PasswordHash != null || (sharing != null && sharing.ReservationPassword != null);
-                foreach (var xmlPart in part.CustomXmlParts)
-                {
-                    XDocument xml;
-                    using (var stream = xmlPart.GetStream()) xml = XDocument.Load(stream);
-                    var fields = xml.Descendants().FirstOrDefault(e => e.Name.LocalName == "documentManagement");
-                    if (fields != null)
-                        foreach (var field in fields.Elements())
-                            workbook.Properties.Add(XmlConvert.DecodeName(field.Name.LocalName), field.Value);
-                }
+                workbook.Properties.Read(part.CustomXmlParts);
             }
             return workbook;
         }
@@ -779,7 +771,21 @@ namespace Microsoft.Office.Core
     public class MetaProperties : IEnumerable
     {
         private readonly List<MetaProperty> items = new List<MetaProperty>();
-        internal void Add(string name, object value) { items.Add(new MetaProperty { Name = name, Value = value }); }
+
+        /// <summary>The fields of the documentManagement element in the document's custom XML parts.</summary>
+        internal void Read(IEnumerable<CustomXmlPart> parts)
+        {
+            foreach (var xmlPart in parts)
+            {
+                XDocument xml;
+                using (var stream = xmlPart.GetStream()) xml = XDocument.Load(stream);
+                var fields = xml.Descendants().FirstOrDefault(e => e.Name.LocalName == "documentManagement");
+                if (fields != null)
+                    foreach (var field in fields.Elements())
+                        items.Add(new MetaProperty { Name = XmlConvert.DecodeName(field.Name.LocalName), Value = field.Value });
+            }
+        }
+
         public int Count { get { return items.Count; } }
         public IEnumerator GetEnumerator() { return items.GetEnumerator(); }
     }

@@ -8,8 +8,6 @@ using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
 using System.Text;
-using System.Xml;
-using System.Xml.Linq;
 using DocumentFormat.OpenXml.Packaging;
 using Microsoft.Office.Core;
 using P = DocumentFormat.OpenXml.Presentation;
@@ -152,15 +150,7 @@ namespace Microsoft.Office.Interop.PowerPoint
                         }
                         presentation.Slides.Items.Add(slide);
                     }
-                foreach (var xmlPart in part.CustomXmlParts)
-                {
-                    XDocument xml;
-                    using (var stream = xmlPart.GetStream()) xml = XDocument.Load(stream);
-                    var fields = xml.Descendants().FirstOrDefault(e => e.Name.LocalName == "documentManagement");
-                    if (fields != null)
-                        foreach (var field in fields.Elements())
-                            presentation.Properties.Add(XmlConvert.DecodeName(field.Name.LocalName), field.Value);
-                }
+                presentation.Properties.Read(part.CustomXmlParts);
                 return presentation;
             }
         }
