@@ -359,7 +359,6 @@ namespace Microsoft.Office.Interop.Excel
     {
         private readonly List<Worksheet> sheets;
         internal Sheets(List<Worksheet> sheets) { this.sheets = sheets; }
-        public int Count { get { return sheets.Count; } }
         public IEnumerator GetEnumerator() { return sheets.ToList().GetEnumerator(); }
     }
 
@@ -699,8 +698,6 @@ namespace Microsoft.Office.Interop.Excel
         internal readonly List<Shape> Items = new List<Shape>();
         internal Shapes(Worksheet worksheet) { this.worksheet = worksheet; }
 
-        public int Count { get { return Items.Count; } }
-
         /// <summary>An OLE object at the active cell: linked to the file, or holding a copy of it. Position and icon are not modelled.</summary>
         public Shape AddOLEObject(object ClassType = null, object Filename = null, object Link = null, object DisplayAsIcon = null, object IconFileName = null,
             object IconIndex = null, object IconLabel = null, object Left = null, object Top = null, object Width = null, object Height = null)
@@ -786,7 +783,6 @@ namespace Microsoft.Office.Core
             }
         }
 
-        public int Count { get { return items.Count; } }
         public IEnumerator GetEnumerator() { return items.GetEnumerator(); }
     }
 }

@@ -56,7 +56,6 @@ namespace Microsoft.Office.Interop.PowerPoint
         internal Presentations(Application application) { this.application = application; }
 
         public int Count { get { return Items.Count; } }
-        public Presentation this[int index] { get { return Items[index - 1]; } }
 
         /// <summary>A new presentation with one blank slide, 16:9.</summary>
         public Presentation Add(MsoTriState WithWindow = MsoTriState.msoTrue)
@@ -169,8 +168,6 @@ namespace Microsoft.Office.Interop.PowerPoint
 
         internal Slides(Presentation presentation) { this.presentation = presentation; }
 
-        public int Count { get { return Items.Count; } }
-
         /// <summary>Pastes the copied slide at a 1-based index (the end when left out).</summary>
         public SlideRange Paste(int Index = -1)
         {
@@ -215,8 +212,6 @@ namespace Microsoft.Office.Interop.PowerPoint
     {
         private readonly Slide slide;
         internal SlideRange(Slide slide) { this.slide = slide; }
-        public int Count { get { return 1; } }
-        public int SlideIndex { get { return slide.SlideIndex; } }
 
         public Slide this[object index]
         {
@@ -234,8 +229,6 @@ namespace Microsoft.Office.Interop.PowerPoint
         internal readonly List<Shape> Items = new List<Shape>();
 
         internal Shapes(Slide slide) { this.slide = slide; }
-
-        public int Count { get { return Items.Count; } }
 
         /// <summary>An OLE object linked to the file or holding a copy of it. No preview is drawn, so an object whose
         /// size is left out (-1) takes the size of an icon.</summary>
