@@ -6,6 +6,7 @@ using DocumentFormat.OpenXml;
 using DocumentFormat.OpenXml.Packaging;
 using A = DocumentFormat.OpenXml.Drawing;
 using P = DocumentFormat.OpenXml.Presentation;
+using W = DocumentFormat.OpenXml.Wordprocessing;
 using X = DocumentFormat.OpenXml.Spreadsheet;
 
 namespace Lormevik.BreezePanel.Tests
@@ -45,6 +46,24 @@ namespace Lormevik.BreezePanel.Tests
                 // Mono's notes on standard error (such as X locale warnings) are left out; a crash is kept.
                 return output + (error.Result.Contains("Exception") ? error.Result : string.Empty);
             }
+        }
+
+        /// <summary>A document of paragraphs ("#" before a heading, "*" before bold text), then a one-row table of two cells.</summary>
+        public string WordDocument(string name, params string[] paragraphs)
+        {
+            string path = Path.Combine(Folder, name);
+            using (var document = WordprocessingDocument.Create(path, WordprocessingDocumentType.Document))
+            {
+                var part = document.AddMainDocumentPart();
+                part.AddNewPart<StyleDefinitionsPart>().Styles = new W.Styles(new W.Style(new W.StyleName { Val = "heading 1" }) { StyleId = "Heading1", Type = W.StyleValues.Paragraph });
+                var body = new W.Body(paragraphs.Select(text => new W.Paragraph(
+                    new W.ParagraphProperties(new W.ParagraphStyleId { Val = text.StartsWith("#") ? "Heading1" : "Normal" }),
+                    new W.Run(new W.RunProperties(new W.Bold { Val = text.StartsWith("*") }), new W.Text(text.TrimStart('#', '*')) { Space = SpaceProcessingModeValues.Preserve }))));
+                body.Append(new W.Table(new W.TableRow(new W.TableCell(new W.Paragraph(new W.Run(new W.Text("Cell A")))),
+                    new W.TableCell(new W.Paragraph(new W.Run(new W.Text("Longer cell B")))))));
+                part.Document = new W.Document(body);
+            }
+            return path;
         }
 
         /// <summary>A workbook with the given cells on Sheet1 (and a Data sheet), optionally a Breeze document

@@ -14,6 +14,7 @@ using System.Runtime.InteropServices;
 using System.Diagnostics;
 using System.Reflection;
 using Lormevik.BreezePanel.Shared;
+using Lormevik.BreezePanel.Powerpoint2007;
 
 namespace Lormevik.BreezePanel.Word2007
 {

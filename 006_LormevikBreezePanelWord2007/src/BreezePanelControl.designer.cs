@@ -1,4 +1,5 @@
 #pragma warning disable 1591
+using Lormevik.BreezePanel.Powerpoint2007;
 
 namespace Lormevik.BreezePanel.Word2007 {
     

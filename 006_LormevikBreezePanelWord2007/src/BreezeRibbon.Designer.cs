@@ -53,7 +53,7 @@ namespace Lormevik.BreezePanel.Word2007
             // btnBreeze
             // 
             this.btnBreeze.ControlSize = Microsoft.Office.Core.RibbonControlSize.RibbonControlSizeLarge;
-            this.btnBreeze.Image = global::Lormevik.BreezePanel.Word2007.Properties.Resources.QBP_icon;
+            this.btnBreeze.Image = global::Lormevik.BreezePanel.Word2007.Resources.QBP_icon;
             this.btnBreeze.Label = "Lormevik Breeze";
             this.btnBreeze.Name = "btnBreeze";
             this.btnBreeze.ShowImage = true;

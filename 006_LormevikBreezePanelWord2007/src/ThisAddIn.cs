@@ -25,7 +25,6 @@ using Lormevik.BreezePanel.Word2007;
 using Lormevik.BreezePanel.Word2007.UtilWord;
 using Lormevik.BreezePanel.Word2007.Objects;
 using Lormevik.BreezePanel.Shared;
-using Encrypt;
 
 namespace Lormevik.BreezePanel.Word2007
 {
@@ -213,6 +212,14 @@ namespace Lormevik.BreezePanel.Word2007
 			this.VstoSmartTags.Dispose();
 			this.CustomTaskPanes.Dispose();
 			base.OnShutdown();
+		}
+
+		private void ThisAddIn_Startup(object sender, System.EventArgs e)
+		{
+			_fileMgr = new Lormevik.BreezePanel.Word2007.UtilWord.UtilFileManager();
+			this.Application.DocumentBeforeClose += new ApplicationEvents4_DocumentBeforeCloseEventHandler(Application_DocumentBeforeClose);
+			this.Application.DocumentBeforeSave += new ApplicationEvents4_DocumentBeforeSaveEventHandler(Application_DocumentBeforeSave);
+			this.Application.DocumentOpen += new ApplicationEvents4_DocumentOpenEventHandler(Application_DocumentOpen);
 		}
 
 		private void _vstoDoc_Shutdown(object sender, System.EventArgs e)
@@ -555,6 +562,43 @@ namespace Lormevik.BreezePanel.Word2007
 					}
 
 					System.Diagnostics.Process.Start(filePath);
+				}
+			}
+			catch (Exception ex)
+			{
+				string fullExceptionDetail = BreezeLogHelper.GetFullStackTrace(ex);
+				MessageBox.Show(String.Format("An error occurred trying to open/extract. Message: {0}. Detail: {1}.",
+				                              ex.Message, fullExceptionDetail));
+			}
+		}
+
+		/// <summary>
+		/// Opens the received document in Word for reading: it is protected with the shared password and saved,
+		/// and the pane is hidden, at 650 wide for a caller other than "ExternalSearch" and 322 otherwise.
+		/// </summary>
+		public void ExtractMergedDocument(byte[] documentBytes, string calledFrom, string fileType)
+		{
+			try
+			{
+				if (_fileMgr != null)
+				{
+					object fileName = _fileMgr.GetFileName(fileType);
+					File.WriteAllBytes((string)fileName, documentBytes);
+
+					object noReset = false;
+					object password = Lormevik.BreezePanel.Shared.Constants.Passwords.DocumentProtectionPassword;
+					object useIrm = false;
+					object enforceStyleLock = false;
+					Word.Document openDocument = this.Application.Documents.Open(ref fileName, ref missing, ref missing, ref missing,
+						ref missing, ref missing, ref missing, ref missing, ref missing, ref missing, ref missing, ref missing,
+						ref missing, ref missing, ref missing, ref missing);
+					openDocument.Protect(WdProtectionType.wdAllowOnlyReading, ref noReset, ref password, ref useIrm, ref enforceStyleLock);
+					openDocument.Save();
+
+					int width = !String.IsNullOrEmpty(calledFrom) && calledFrom != "ExternalSearch" ? 650 : 322;
+					_breezePanelControl.Width = width;
+					_breezeTaskPane.Width = width;
+					_breezeTaskPane.Visible = false;
 				}
 			}
 			catch (Exception ex)

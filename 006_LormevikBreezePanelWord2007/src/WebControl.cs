@@ -20,6 +20,8 @@ namespace Lormevik.BreezePanel.Word2007
     using System.Windows.Forms;
     using Match = System.Text.RegularExpressions.Match;
     using Word = Microsoft.Office.Interop.Word;
+    using BetterWebBrowser = Lormevik.BreezePanel.Excel2010.BetterWebBrowser;
+    using WebBrowserNavigateErrorEventArgs = Lormevik.BreezePanel.Excel2010.WebBrowserNavigateErrorEventArgs;
 
     [ComVisible(true), PermissionSet(SecurityAction.Demand, Name="FullTrust")]
     public class WebControl : UserControl

@@ -15,6 +15,7 @@ using Microsoft.Office.Tools.Ribbon;
 using Microsoft.VisualStudio.Tools.Applications.Runtime;
 using Excel = Microsoft.Office.Interop.Excel;
 using PowerPoint = Microsoft.Office.Interop.PowerPoint;
+using Word = Microsoft.Office.Interop.Word;
 
 namespace Office.Host
 {
@@ -187,6 +188,30 @@ namespace Office.Host
             string rest = words.Length > 1 ? words[1].Trim() : string.Empty;
             var excel = application as Excel.Application;
             var powerPoint = application as PowerPoint.Application;
+            var word = application as Word.Application;
+            object missing = Type.Missing;
+            if (word != null) switch (words[0])
+            {
+                case "doc":
+                    return Word.StandIn.Describe(word);
+                case "select":
+                    return Word.StandIn.Select(word, rest) ? "ok" : "error: the document does not hold " + rest;
+                case "open":
+                    word.Documents.Open(Path.GetFullPath(rest));
+                    return "ok";
+                case "new":
+                    word.Documents.Add(ref missing, ref missing, ref missing, ref missing);
+                    return "ok";
+                case "save":
+                    word.ActiveDocument.Save();
+                    return "ok";
+                case "close":
+                    word.ActiveDocument.Close(ref missing, ref missing, ref missing);
+                    return "ok";
+                case "activate":
+                    Word.StandIn.Activate(word, rest);
+                    return "ok";
+            }
             if (powerPoint != null) switch (words[0])
             {
                 case "doc":
@@ -316,6 +341,7 @@ namespace Office.Host
             shownPanes = state;
             if (application is Excel.Application) view.Text = Excel.StandIn.Describe((Excel.Application)application);
             if (application is PowerPoint.Application) view.Text = PowerPoint.StandIn.Describe((PowerPoint.Application)application);
+            if (application is Word.Application) view.Text = Word.StandIn.Describe((Word.Application)application);
         }
 
         private Control FindControl(string name)

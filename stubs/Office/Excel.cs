@@ -772,10 +772,13 @@ namespace Microsoft.Office.Core
         /// <summary>The fields of the documentManagement element in the document's custom XML parts.</summary>
         internal void Read(IEnumerable<CustomXmlPart> parts)
         {
-            foreach (var xmlPart in parts)
+            Read(parts.Select(part => { using (var stream = part.GetStream()) return XDocument.Load(stream); }).ToList());
+        }
+
+        internal void Read(IEnumerable<XDocument> parts)
+        {
+            foreach (var xml in parts)
             {
-                XDocument xml;
-                using (var stream = xmlPart.GetStream()) xml = XDocument.Load(stream);
                 var fields = xml.Descendants().FirstOrDefault(e => e.Name.LocalName == "documentManagement");
                 if (fields != null)
                     foreach (var field in fields.Elements())

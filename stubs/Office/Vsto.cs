@@ -196,6 +196,7 @@ namespace Microsoft.Office.Tools.Ribbon
     {
         public string Name { get; set; }
         public string Label { get; set; }
+        public object Tag { get; set; }
         public void SuspendLayout() { }
         public void ResumeLayout(bool performLayout) { }
         public void PerformLayout() { }

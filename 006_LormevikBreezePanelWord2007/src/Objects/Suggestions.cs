@@ -8,7 +8,6 @@ using Microsoft.Office.Core;
 using Office = Microsoft.Office.Core;
 using Word = Microsoft.Office.Interop.Word;
 using Lormevik.BreezePanel.Shared;
-using Lormevik.BreezePanel.Shared.Objects;
 using Lormevik.BreezePanel.Word2007.UtilWord;
 using Lormevik.BreezePanel.Word2007.Objects;
 using System.Web;

@@ -86,6 +86,14 @@ namespace Lormevik.BreezePanel.Word2007.UtilWord
       return !(ret == 0);
     }
 
+    /// <summary>
+    /// True when the selection lies in a text box's story rather than the document's text.
+    /// </summary>
+    public static bool IsSelectionInTextBox()
+    {
+      return Globals.ThisAddIn.Application.ActiveWindow.Selection.StoryType == WdStoryType.wdTextFrameStory;
+    }
+
     public static bool IsShapeSelected()
     {
       if (Globals.ThisAddIn.Application.ActiveDocument.ActiveWindow.Selection.ShapeRange.Count != 0 ||

@@ -1,6 +1,0 @@
-namespace Lormevik.BreezePanel.Word2007
-{
-	partial class ThisAddIn
-	{
-	}
-}
