@@ -71,5 +71,14 @@ namespace Lormevik.BreezePanel.Tests
             Assert.Contains("The whole document will be suggested (1 page in total)", output);
             Assert.Contains("=> False", After(output, "call CheckSuggestionSelection"));
         }
+
+        [Fact]
+        public void ReceivedDocumentsAreInsertedAsTextAtTheCursorOrAsObjects()
+        {
+            string part = session.WordDocument("part.docx", "Inserted answer");
+            string output = Run("select 56 56", "call InsertMergedDocument @" + part + " docx", "call InsertMergedDocumentObject @" + part + " docx", "doc");
+            Assert.Contains("Inserted answer\"", After(output, "doc"));
+            Assert.Contains("object at ", After(output, "doc"));
+        }
     }
 }
