@@ -59,6 +59,13 @@ namespace Lormevik.BreezePanel.Tests
             Assert.Contains("editable by bob@x.test", After(output, "open plan.docx"));
             Assert.Contains("protection wdNoProtection", After(output, "doc 2"));
             Assert.DoesNotContain("editable by", After(output, "doc 2"));
+
+            string finalized = Run("select Describe the project", "call CreateAllocation T1 ann@x.test Ann", "call ProtectDocument bob@x.test",
+                "call FinalizeDocument", "doc");
+            Assert.Contains("=> True", After(finalized, "call FinalizeDocument"));
+            Assert.DoesNotContain("control Allocation_", After(finalized, "doc"));
+            Assert.DoesNotContain("editable by", After(finalized, "doc"));
+            Assert.Contains("protection wdNoProtection", After(finalized, "doc"));
         }
 
         [Fact]

@@ -925,6 +925,7 @@ namespace Microsoft.Office.Interop.Word
                 throw new COMException("This method or property is not available because the document is a protected document.");
             var perm = new Perm { S = range.Start, E = range.End, Holds = true, Editor = Id(EditorID) };
             range.Doc.Perms.Add(perm);
+            range.Doc.Saved = false;
             return new Editor(range.Doc, perm);
         }
     }
@@ -994,6 +995,7 @@ namespace Microsoft.Office.Interop.Word
             }
             var control = new ContentControl(document, start, end);
             document.Controls.Add(control);
+            document.Saved = false;
             return control;
         }
     }
