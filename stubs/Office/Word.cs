@@ -383,7 +383,8 @@ namespace Microsoft.Office.Interop.Word
         internal void Replace(Span target, IList<Ch> text)
         {
             int start = target.S, end = target.E, removed = end - start, added = text.Count;
-            foreach (var span in Spans())
+            var spans = Spans();
+            foreach (var span in spans)
             {
                 if (span == target) continue;
                 span.S = Moved(span.S, start, end);
@@ -392,7 +393,7 @@ namespace Microsoft.Office.Interop.Word
             Controls.RemoveAll(c => c.Span.S == c.Span.E && removed > 0 && c.Span.S == start && !(target.S >= c.Span.S && target.E <= c.Span.E));
             Chars.RemoveRange(start, removed);
             Chars.InsertRange(start, text);
-            foreach (var span in Spans())
+            foreach (var span in spans)
             {
                 if (span == target || added == 0) continue;
                 bool inside = span.Holds && span.S <= start && start <= span.E && (span.S < start || span.E > start || target.S == target.E);
@@ -675,7 +676,6 @@ namespace Microsoft.Office.Interop.Word
 
     public class Selection : Range
     {
-        private int anchor;
         private bool activeAtStart;
 
         internal Selection(Document document) : base(document, 0, 0) { }
@@ -704,8 +704,7 @@ namespace Microsoft.Office.Interop.Word
             bool extend = Extend is WdMovementType && (WdMovementType)Extend == WdMovementType.wdExtend;
             position = Math.Max(0, Math.Min(position, Doc.Chars.Count - 1));
             if (!extend) { base.SetRange(position, position); activeAtStart = false; return; }
-            int fixedEnd = activeAtStart ? End : Start;
-            anchor = fixedEnd;
+            int anchor = activeAtStart ? End : Start;
             base.SetRange(Math.Min(anchor, position), Math.Max(anchor, position));
             activeAtStart = position < anchor;
         }
@@ -1400,8 +1399,10 @@ namespace Microsoft.Office.Interop.Word
                     foreach (var perm in document.Perms.Where(p => p.E == i && p.S < i))
                         elements.Add(new W.PermEnd { Id = ids[perm] });
                     foreach (var perm in document.Perms.Where(p => p.S == i && i < end))
-                        elements.Add(perm.Editor == "everyone" || perm.Editor == "administrators" || perm.Editor == "contributors" || perm.Editor == "current"
-                            ? new W.PermStart { Id = ids[perm], EditorGroup = Group(perm.Editor) } : new W.PermStart { Id = ids[perm], Ed = perm.Editor });
+                    {
+                        var group = Group(perm.Editor);
+                        elements.Add(group != null ? new W.PermStart { Id = ids[perm], EditorGroup = group.Value } : new W.PermStart { Id = ids[perm], Ed = perm.Editor });
+                    }
                     if (i == end) break;
                     var control = document.Controls.FirstOrDefault(c => !written.Contains(c) && c.Span.S == i && c.Span.E <= end);
                     if (control != null)
@@ -1434,11 +1435,17 @@ namespace Microsoft.Office.Interop.Word
                 return elements;
             }
 
-            private static W.RangePermissionEditingGroupValues Group(string editor)
+            /// <summary>The group an editor id names (as Editors.Id gives them), or null for a person.</summary>
+            private static W.RangePermissionEditingGroupValues? Group(string editor)
             {
-                return editor == "administrators" ? W.RangePermissionEditingGroupValues.Administrators
-                    : editor == "contributors" ? W.RangePermissionEditingGroupValues.Contributors
-                    : editor == "current" ? W.RangePermissionEditingGroupValues.Current : W.RangePermissionEditingGroupValues.Everyone;
+                switch (editor)
+                {
+                    case "everyone": return W.RangePermissionEditingGroupValues.Everyone;
+                    case "administrators": return W.RangePermissionEditingGroupValues.Administrators;
+                    case "contributors": return W.RangePermissionEditingGroupValues.Contributors;
+                    case "current": return W.RangePermissionEditingGroupValues.Current;
+                    default: return null;
+                }
             }
 
             private static W.SdtProperties Properties(ContentControl control)
