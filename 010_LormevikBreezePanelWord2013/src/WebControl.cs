@@ -17,6 +17,9 @@ using System.Runtime.InteropServices;
 using System.Net.NetworkInformation;
 using System.IO;
 using x = Microsoft.Office.Interop.Word;
+using BetterWebBrowser = Lormevik.BreezePanel.Excel2010.BetterWebBrowser;
+using WebBrowserNavigateErrorEventArgs = Lormevik.BreezePanel.Excel2010.WebBrowserNavigateErrorEventArgs;
+using WebBrowserNavigateErrorEventHandler = Lormevik.BreezePanel.Excel2010.WebBrowserNavigateErrorEventHandler;
 
 namespace Lormevik.BreezePanel.Word2013
 {

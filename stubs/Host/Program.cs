@@ -211,6 +211,9 @@ namespace Office.Host
                 case "activate":
                     Word.StandIn.Activate(word, rest);
                     return "ok";
+                case "coauthor":
+                    Word.StandIn.CoAuthor(word, rest);
+                    return "ok";
             }
             if (powerPoint != null) switch (words[0])
             {

@@ -100,6 +100,9 @@ namespace Microsoft.Office.Interop.Word
 
         public Window ActiveWindow { get { return ActiveDocument.ActiveWindow; } }
 
+        /// <summary>The host opens no document in protected view.</summary>
+        public ProtectedViewWindow ActiveProtectedViewWindow { get { return null; } }
+
         public float PointsToPixels(float Points, ref object fVertical) { return Points * 96f / 72f; }
 
         public void Quit(ref object SaveChanges, ref object OriginalFormat, ref object RouteDocument) { Documents.Items.Clear(); Active = null; }
@@ -182,6 +185,11 @@ namespace Microsoft.Office.Interop.Word
         void Close(ref object SaveChanges, ref object OriginalFormat, ref object RouteDocument);
     }
 
+    public class ProtectedViewWindow
+    {
+        public Document Document { get; internal set; }
+    }
+
     public class Document : _Document
     {
         internal readonly Application App;
@@ -212,6 +220,11 @@ namespace Microsoft.Office.Interop.Word
         public Sections Sections { get { return new Sections(); } }
         public Shapes Shapes { get { return new Shapes(); } }
         public TablesOfContents TablesOfContents { get { return new TablesOfContents(); } }
+        public Microsoft.Office.Core.CustomXMLParts CustomXMLParts { get { return new Microsoft.Office.Core.CustomXMLParts(this); } }
+
+        /// <summary>Who has the document open: this machine's user, and those the host adds.</summary>
+        public CoAuthoring CoAuthoring { get { return new CoAuthoring(Authors); } }
+        internal readonly List<string> Authors = new List<string> { Environment.UserName };
 
         public Microsoft.Office.Core.MetaProperties ContentTypeProperties
         {
@@ -473,29 +486,62 @@ namespace Microsoft.Office.Interop.Word
 
         public Selection Selection { get; private set; }
         public Document Document { get { return document; } }
-        public Panes Panes { get { return new Panes(); } }
+        public Panes Panes { get { return new Panes(document); } }
     }
 
     public class Panes
     {
-        public Pane this[int index] { get { return new Pane(); } }
+        private readonly Document document;
+        internal Panes(Document document) { this.document = document; }
+        public Pane this[int index] { get { return new Pane(document); } }
     }
 
     public class Pane
     {
-        public Pages Pages { get { return new Pages(); } }
+        private readonly Document document;
+        internal Pane(Document document) { this.document = document; }
+        public Pages Pages { get { return new Pages(document); } }
     }
 
     public class Pages
     {
-        public Page this[int index] { get { return new Page(); } }
+        private readonly Document document;
+        internal Pages(Document document) { this.document = document; }
+        public Page this[int index] { get { return new Page(document, index); } }
     }
 
     /// <summary>A page of the stand-in: US Letter, in points.</summary>
     public class Page
     {
+        private readonly Document document;
+        private readonly int number;
+        internal Page(Document document, int number) { this.document = document; this.number = number; }
+
         public double Height { get { return 792; } }
         public double Width { get { return 612; } }
+        public dynamic EnhMetaFileBits
+        {
+            get { return new Range(document, document.PageStart(number), document.PageStart(number + 1)).EnhMetaFileBits; }
+        }
+    }
+
+    public class CoAuthoring
+    {
+        internal CoAuthoring(List<string> authors) { Authors = new CoAuthors(authors.Select(a => new CoAuthor { Name = a }).ToList()); }
+        public CoAuthors Authors { get; private set; }
+    }
+
+    public class CoAuthors : IEnumerable
+    {
+        private readonly List<CoAuthor> items;
+        internal CoAuthors(List<CoAuthor> items) { this.items = items; }
+        public int Count { get { return items.Count; } }
+        public IEnumerator GetEnumerator() { return items.GetEnumerator(); }
+    }
+
+    public class CoAuthor
+    {
+        public string Name { get; internal set; }
     }
 
     public class Range
@@ -577,6 +623,16 @@ namespace Microsoft.Office.Interop.Word
             }
         }
 
+        /// <summary>Word's indexed Information property, as C# reads it from the interop assembly.</summary>
+        public InformationIndex Information { get { return new InformationIndex(this); } }
+
+        public class InformationIndex
+        {
+            private readonly Range range;
+            internal InformationIndex(Range range) { this.range = range; }
+            public dynamic this[WdInformation Type] { get { return range.get_Information(Type); } }
+        }
+
         public object get_Information(WdInformation Type)
         {
             switch (Type)
@@ -594,7 +650,7 @@ namespace Microsoft.Office.Interop.Word
         }
 
         /// <summary>The range drawn as a picture (a plain rendering of its text; the stand-in has no layout engine).</summary>
-        public object EnhMetaFileBits
+        public dynamic EnhMetaFileBits
         {
             get
             {
@@ -628,6 +684,8 @@ namespace Microsoft.Office.Interop.Word
             if (Direction is WdCollapseDirection && (WdCollapseDirection)Direction == WdCollapseDirection.wdCollapseEnd) SetRange(End, End);
             else SetRange(Start, Start);
         }
+
+        public void Collapse(object Direction = null) { Collapse(ref Direction); }
 
         public void InsertAfter(string Text)
         {
@@ -727,6 +785,8 @@ namespace Microsoft.Office.Interop.Word
             return count;
         }
 
+        public int MoveLeft(object Unit = null, object Count = null, object Extend = null) { return MoveLeft(ref Unit, ref Count, ref Extend); }
+
         public int MoveRight(ref object Unit, ref object Count, ref object Extend)
         {
             bool extend = Extend is WdMovementType && (WdMovementType)Extend == WdMovementType.wdExtend;
@@ -753,6 +813,18 @@ namespace Microsoft.Office.Interop.Word
         {
             MoveTo(Unit is WdUnits && (WdUnits)Unit == WdUnits.wdStory ? Doc.Chars.Count - 1 : Doc.ParagraphMark(Active), Extend);
             return 1;
+        }
+
+        public int HomeKey(object Unit = null, object Extend = null) { return HomeKey(ref Unit, ref Extend); }
+        public int EndKey(object Unit = null, object Extend = null) { return EndKey(ref Unit, ref Extend); }
+
+        /// <summary>Collapses the selection and moves it Count characters (one by default); collapsing counts as one.</summary>
+        public int Move(object Unit = null, object Count = null)
+        {
+            int count = Selection.Count(Count);
+            int position = Start == End ? Start + count : (count > 0 ? End + count - 1 : Start + count + 1);
+            MoveTo(position, null);
+            return count;
         }
 
         private int SentenceStart(int position)
@@ -788,6 +860,11 @@ namespace Microsoft.Office.Interop.Word
             }
             SetRange(position, position);
             return new Range(Doc, position, position);
+        }
+
+        public Range GoTo(object What = null, object Which = null, object Count = null, object Name = null)
+        {
+            return GoTo(ref What, ref Which, ref Count, ref Name);
         }
 
         public void SelectRow()
@@ -855,6 +932,16 @@ namespace Microsoft.Office.Interop.Word
             var match = forward ? matches.First() : matches.Last();
             range.SetRange(match.Item1, match.Item2);
             return true;
+        }
+
+        public bool Execute(object FindText = null, object MatchCase = null, object MatchWholeWord = null, object MatchWildcards = null,
+            object MatchSoundsLike = null, object MatchAllWordForms = null, object Forward = null, object Wrap = null, object Format = null,
+            object ReplaceWith = null, object Replace = null, object MatchKashida = null, object MatchDiacritics = null,
+            object MatchAlefHamza = null, object MatchControl = null)
+        {
+            return Execute(ref FindText, ref MatchCase, ref MatchWholeWord, ref MatchWildcards, ref MatchSoundsLike, ref MatchAllWordForms,
+                ref Forward, ref Wrap, ref Format, ref ReplaceWith, ref Replace, ref MatchKashida, ref MatchDiacritics, ref MatchAlefHamza,
+                ref MatchControl);
         }
     }
 
@@ -1505,6 +1592,9 @@ namespace Microsoft.Office.Interop.Word
             (int.TryParse(which, out index) ? application.Documents.Items[index - 1] : application.Documents.Items.First(d => d.Name == which)).Activate();
         }
 
+        /// <summary>Another user opens the active document to edit it with this one.</summary>
+        public static void CoAuthor(Application application, string name) { application.ActiveDocument.Authors.Add(name); }
+
         /// <summary>Selects the first occurrence of a text, or characters start to end.</summary>
         public static bool Select(Application application, string what)
         {
@@ -1527,6 +1617,40 @@ namespace Microsoft.Office.Core
 {
     public enum MsoShapeType { msoAutoShape = 1, msoTextBox = 17 }
     public enum MsoEncoding { msoEncodingUTF8 = 65001 }
+
+    /// <summary>A Word document's custom XML parts, kept as the document's XML strings.</summary>
+    public class CustomXMLParts : IEnumerable
+    {
+        private readonly Microsoft.Office.Interop.Word.Document document;
+        internal CustomXMLParts(Microsoft.Office.Interop.Word.Document document) { this.document = document; }
+
+        public CustomXMLPart Add(string XML)
+        {
+            XDocument.Parse(XML);
+            document.CustomXml.Add(XML);
+            document.Saved = false;
+            return new CustomXMLPart(document, XML);
+        }
+
+        public IEnumerator GetEnumerator() { return document.CustomXml.Select(x => new CustomXMLPart(document, x)).ToList().GetEnumerator(); }
+    }
+
+    public class CustomXMLPart
+    {
+        private readonly Microsoft.Office.Interop.Word.Document document;
+        internal CustomXMLPart(Microsoft.Office.Interop.Word.Document document, string xml) { this.document = document; XML = xml; }
+
+        public string XML { get; private set; }
+        public CustomXMLNode DocumentElement { get { return new CustomXMLNode(XDocument.Parse(XML).Root); } }
+        public void Delete() { document.CustomXml.Remove(XML); document.Saved = false; }
+    }
+
+    public class CustomXMLNode
+    {
+        private readonly XElement element;
+        internal CustomXMLNode(XElement element) { this.element = element; }
+        public string BaseName { get { return element.Name.LocalName; } }
+    }
 }
 
 namespace Microsoft.Office.Tools.Word

@@ -310,7 +310,7 @@ namespace Lormevik.BreezePanel.Word2013.Objects
             try
             {
                 // Protection has to be lifted before editable ranges and controls can be removed.
-                UtilProtection.UnProtectDocument();
+                UtilProtection.UnProtectDocument(string.Empty);
 
                 UtilEditor.RemoveAllEditableRanges();
 

@@ -2,7 +2,6 @@ using System.Web;
 using Microsoft.Office.Core;
 using Microsoft.Office.Interop.Word;
 using Lormevik.BreezePanel.Shared;
-using Lormevik.BreezePanel.Shared.Extensions;
 
 namespace Lormevik.BreezePanel.Word2013.UtilWord
 {

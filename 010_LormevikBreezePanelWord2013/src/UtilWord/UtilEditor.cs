@@ -1,5 +1,7 @@
 using System;
 using Microsoft.Office.Interop.Word;
+using Microsoft.Office.Tools.Word.Extensions;
+using Word = Microsoft.Office.Interop.Word;
 using Lormevik.BreezePanel.Shared;
 using System.Collections.Generic;
 
@@ -40,6 +42,92 @@ namespace Lormevik.BreezePanel.Word2013.UtilWord
                 editor = null;
             }
             return editor;
+        }
+
+        /// <summary>
+        /// Removes the document editable ranges by editor name
+        /// </summary>
+        /// BPA-12546
+        /// <param name="editorId">The moniker of the editor</param>
+        public static void RemoveEditableRanges(Object editorId)
+        {
+            // editorId can be an email string or a boxed WdEditorType value. It is passed by ref
+            // because the VSTO call takes it that way.
+            try
+            {
+                // remove the editors from the content
+                Microsoft.Office.Tools.Word.Document vstoDoc = Globals.ThisAddIn.Application.ActiveDocument.GetVstoObject();
+                vstoDoc.DeleteAllEditableRanges(ref editorId);
+            }
+            catch (Exception e)
+            {
+                BreezeLogHelper.Error(e);
+            }
+
+        }
+
+
+        /// <summary>
+        /// Enable all the editable ranges in the current document that match a given editedId
+        /// </summary>
+        /// BPA-12546
+        /// <param name="emailAddress">email representing the user to enable editing (if any section with this email found)</param>
+        public static void EnableEditableRanges(Object emailAddress)
+        {
+            try
+            {
+                // The caller's selection is saved because the steps below move it. It is selected
+                // again only when the loop below ends through its break.
+                Word.Range presetPosition = Globals.ThisAddIn.Application.ActiveDocument.ActiveWindow.Selection.Range;
+
+                object everyone = WdEditorType.wdEditorEveryone; 
+
+
+                Microsoft.Office.Tools.Word.Document vstoDoc = Globals.ThisAddIn.Application.ActiveDocument.GetVstoObject();
+
+                //disabling style override warning
+                vstoDoc.EnforceStyle = false;
+                
+                //executing selection action: reason why we do this before the next setp 
+                //selecting from the first textbox without repeating actions
+                vstoDoc.SelectAllEditableRanges(ref emailAddress);
+
+                //check if the document has editable ranges selected from vsto
+                var editor = UtilEditor.GetSafeEditor(Globals.ThisAddIn.Application.ActiveWindow.Selection, emailAddress);
+                // If the selection made by SelectAllEditableRanges has no editor with this email,
+                // nothing is changed.
+                if (editor != null)
+                {
+                    // Each pass takes the editor's NextRange. A range not yet open to everyone is
+                    // selected and gets the everyone editor. The first range already open to
+                    // everyone ends the loop and restores the original selection.
+                    while (true)
+                    {
+                        //selecting the editor range
+                        var editorRange = editor.NextRange;
+
+                        //checking if the range is already open to everyone
+                        var currentEditor = UtilEditor.GetSafeEditor(editorRange, everyone);
+                        if (currentEditor == null)
+                        {  
+                            editorRange.Select();
+
+                            object nextEditor = everyone;
+                            editorRange.Editors.Add(ref nextEditor);
+                        }
+                        else
+                        {
+                            presetPosition.Select();
+                            break;
+                        }
+                    }
+                }
+            }
+            catch (Exception e)
+            {
+                BreezeLogHelper.Error(e);
+            }
+
         }
 
         /// <summary>

@@ -1,5 +1,6 @@
 using System;
 using Microsoft.Office.Interop.Word;
+using Microsoft.Office.Tools.Word.Extensions;
 using Lormevik.BreezePanel.Shared;
 using Lormevik.BreezePanel.Shared.Constants;
 
@@ -115,6 +116,27 @@ namespace Lormevik.BreezePanel.Word2013.UtilWord
             {
                 range.Select();
                 BreezeLogHelper.Error(exception);
+            }
+        }
+
+        /// <summary>
+        /// Use this to verify that the document is in Protect mode
+        /// </summary>
+        /// <returns></returns>
+        public static bool IsDocumentProtected()
+        {
+            try
+            {
+                Microsoft.Office.Tools.Word.Document document =
+                    Globals.ThisAddIn.Application.ActiveDocument.GetVstoObject();
+                return document.ProtectionType != WdProtectionType.wdNoProtection;
+            }
+            catch (Exception)
+            {
+                // Any failure while reading the protection state becomes this message. Callers
+                // such as IsCurrentSelectionProtected receive it as an exception.
+                throw new Exception(
+                    "Please enable editing on the current document in order to use this functionality");
             }
         }
 

@@ -80,6 +80,14 @@ namespace Lormevik.BreezePanel.Word2013.UtilWord
         }
 
         /// <summary>
+        /// True when the selection lies in a text box's story rather than the document's text.
+        /// </summary>
+        public static bool IsSelectionInTextBox()
+        {
+            return Globals.ThisAddIn.Application.ActiveWindow.Selection.StoryType == WdStoryType.wdTextFrameStory;
+        }
+
+        /// <summary>
         /// Is shape selected
         /// </summary>
         public static bool IsShapeSelected()
