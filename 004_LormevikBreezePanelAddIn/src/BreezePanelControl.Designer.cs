@@ -1,3 +1,4 @@
+using Lormevik.BreezePanel.Powerpoint2007;
 namespace Lormevik.BreezePanel.AddIn
 {
     partial class BreezePanelControl

@@ -51,7 +51,7 @@ namespace Lormevik.BreezePanel.AddIn
             // Otherwise a BreezeAuthIsNtlm of "false" means forms login with saved defaults. Any
             // other value, including the empty default, means Windows login against the saved
             // server. Login starts only if the defaults load.
-            var trustedProvider = AuthenticationSettings.Default.BreezeTrustedProviderName;
+            var trustedProvider = Powerpoint2007.AuthenticationSettings.Default.BreezeTrustedProviderName;
 
             //if we have a trusted provider use it, if not check if FBA/NTLM 
             if (!string.IsNullOrEmpty(trustedProvider) && !string.IsNullOrEmpty(EncryptionManager.DecryptSHA512(trustedProvider)))
@@ -59,7 +59,7 @@ namespace Lormevik.BreezePanel.AddIn
                 loginControl.LoadTrustedDefaults();
                 loginControl_Login();
             }
-            else if (AuthenticationSettings.Default.BreezeAuthIsNtlm.ToLower() == "false")
+            else if (Powerpoint2007.AuthenticationSettings.Default.BreezeAuthIsNtlm.ToLower() == "false")
             {
                 if (loginControl.LoadDefaults())
                 {
@@ -95,7 +95,7 @@ namespace Lormevik.BreezePanel.AddIn
                 }
                 else
                 {
-                    AuthenticationSettings.Default.BreezeAuthIsNtlm = "false";
+                    Powerpoint2007.AuthenticationSettings.Default.BreezeAuthIsNtlm = "false";
                     loginControl.PositionControlsForFba();
                     loginControl.ShowValidationControls();
                 }
@@ -113,7 +113,7 @@ namespace Lormevik.BreezePanel.AddIn
         private void webControl_DisplayTrustedProviders(string providers)
         {
             // An empty value sends the next start to the Windows branch rather than forms login.
-            AuthenticationSettings.Default.BreezeAuthIsNtlm = string.Empty;
+            Powerpoint2007.AuthenticationSettings.Default.BreezeAuthIsNtlm = string.Empty;
             loginControl.Visible = true;
             webControl.Visible = false;
             loginControl.LoadTrustedProviders(providers);
@@ -157,7 +157,7 @@ namespace Lormevik.BreezePanel.AddIn
         /// </summary>
         private void loginControl_LoginSuccess(string isNtlm)
         {
-            AuthenticationSettings.Default.BreezeAuthIsNtlm = isNtlm.ToLower();
+            Powerpoint2007.AuthenticationSettings.Default.BreezeAuthIsNtlm = isNtlm.ToLower();
 
             if (isNtlm.ToLower() == "false")
             {

@@ -1,3 +1,4 @@
+using WebBrowserNavigateErrorEventArgs = Lormevik.BreezePanel.Excel2010.WebBrowserNavigateErrorEventArgs;
 namespace Lormevik.BreezePanel.AddIn
 {
     /// <summary>

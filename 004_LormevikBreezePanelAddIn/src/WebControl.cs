@@ -7,6 +7,9 @@ using System.Web;
 using Lormevik.BreezePanel.AddIn.Objects;
 using Lormevik.BreezePanel.AddIn.UtilWord;
 using Lormevik.BreezePanel.Shared;
+using BetterWebBrowser = Lormevik.BreezePanel.Excel2010.BetterWebBrowser;
+using WebBrowserNavigateErrorEventArgs = Lormevik.BreezePanel.Excel2010.WebBrowserNavigateErrorEventArgs;
+using WebBrowserNavigateErrorEventHandler = Lormevik.BreezePanel.Excel2010.WebBrowserNavigateErrorEventHandler;
 
 
 namespace Lormevik.BreezePanel.AddIn
@@ -58,7 +61,7 @@ namespace Lormevik.BreezePanel.AddIn
         public WebControl()
         {
             InitializeComponent();
-            BetterWebBrowserControl.NavigateError += new WebBrowserNavigateErrorEventHandler(BetterWebBrowserControl_NavigateError);
+            BetterWebBrowserControl.NavigateError += BetterWebBrowserControl_NavigateError;
             BetterWebBrowserControl.Navigated += new WebBrowserNavigatedEventHandler(BetterWebBrowserControl_Navigated);
         }
 

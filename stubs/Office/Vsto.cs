@@ -211,6 +211,10 @@ namespace Microsoft.Office.Tools.Ribbon
         public Microsoft.Office.Core.RibbonControlSize ControlSize { get; set; }
         public System.Drawing.Image Image { get; set; }
         public bool ShowImage { get; set; }
+        public string Description { get; set; }
+        public string ImageName { get; set; }
+        public string ScreenTip { get; set; }
+        public string SuperTip { get; set; }
         public event EventHandler<RibbonControlEventArgs> Click;
 
         /// <summary>What Office does when the user presses the button.</summary>

@@ -46,6 +46,7 @@ namespace Microsoft.Office.Interop.Word
     public delegate void ApplicationEvents4_DocumentBeforeCloseEventHandler(Document Doc, ref bool Cancel);
     public delegate void ApplicationEvents4_DocumentBeforeSaveEventHandler(Document Doc, ref bool SaveAsUI, ref bool Cancel);
     public delegate void ApplicationEvents4_WindowActivateEventHandler(Document Doc, Window Wn);
+    public delegate void ApplicationEvents4_WindowDeactivateEventHandler(Document Doc, Window Wn);
 
     internal struct Ch
     {
@@ -88,6 +89,7 @@ namespace Microsoft.Office.Interop.Word
         public event ApplicationEvents4_DocumentBeforeCloseEventHandler DocumentBeforeClose;
         public event ApplicationEvents4_DocumentBeforeSaveEventHandler DocumentBeforeSave;
         public event ApplicationEvents4_WindowActivateEventHandler WindowActivate;
+        public event ApplicationEvents4_WindowDeactivateEventHandler WindowDeactivate;
 
         public Document ActiveDocument
         {
@@ -104,6 +106,8 @@ namespace Microsoft.Office.Interop.Word
         public ProtectedViewWindow ActiveProtectedViewWindow { get { return null; } }
 
         public float PointsToPixels(float Points, ref object fVertical) { return Points * 96f / 72f; }
+        public float PointsToPixels(float Points, object fVertical = null) { return PointsToPixels(Points, ref fVertical); }
+        public Selection Selection { get { return ActiveWindow.Selection; } }
 
         public void Quit(ref object SaveChanges, ref object OriginalFormat, ref object RouteDocument) { Documents.Items.Clear(); Active = null; }
 
@@ -124,6 +128,7 @@ namespace Microsoft.Office.Interop.Word
         }
 
         internal void OnActivate(Document document) { if (WindowActivate != null) WindowActivate(document, document.ActiveWindow); }
+        internal void OnDeactivate(Document document) { if (WindowDeactivate != null) WindowDeactivate(document, document.ActiveWindow); }
     }
 
     public class Documents : IEnumerable
@@ -184,6 +189,9 @@ namespace Microsoft.Office.Interop.Word
             ref object LineEnding, ref object AddBiDiMarks, ref object CompatibilityMode);
         void Close(ref object SaveChanges, ref object OriginalFormat, ref object RouteDocument);
     }
+
+    /// <summary>The creatable form of Application: a further Word instance.</summary>
+    public class ApplicationClass : Application { }
 
     public class ProtectedViewWindow
     {
@@ -362,6 +370,7 @@ namespace Microsoft.Office.Interop.Word
         /// <summary>Makes this the active document, as a click on its window does.</summary>
         public void Activate()
         {
+            if (App.Active != null && App.Active != this) App.OnDeactivate(App.Active);
             App.Active = this;
             App.OnActivate(this);
         }
@@ -819,6 +828,8 @@ namespace Microsoft.Office.Interop.Word
         public int EndKey(object Unit = null, object Extend = null) { return EndKey(ref Unit, ref Extend); }
 
         /// <summary>Collapses the selection and moves it Count characters (one by default); collapsing counts as one.</summary>
+        public int Move(ref object Unit, ref object Count) { return Move(Unit, Count); }
+
         public int Move(object Unit = null, object Count = null)
         {
             int count = Selection.Count(Count);
@@ -1624,7 +1635,7 @@ namespace Microsoft.Office.Core
         private readonly Microsoft.Office.Interop.Word.Document document;
         internal CustomXMLParts(Microsoft.Office.Interop.Word.Document document) { this.document = document; }
 
-        public CustomXMLPart Add(string XML)
+        public CustomXMLPart Add(string XML, object SchemaCollection = null)
         {
             XDocument.Parse(XML);
             document.CustomXml.Add(XML);

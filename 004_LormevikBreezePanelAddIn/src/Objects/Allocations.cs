@@ -14,7 +14,6 @@ using System.Security.Policy;
 using Microsoft.Office.Interop.Word;
 using Lormevik.BreezePanel.AddIn.UtilWord;
 using Lormevik.BreezePanel.Shared;
-using Lormevik.BreezePanel.Shared.Objects.AllocationSummaries;
 using Word = Microsoft.Office.Interop.Word;
 
 namespace Lormevik.BreezePanel.AddIn.Objects

@@ -17,7 +17,6 @@ using System.Collections.Generic;
 namespace Lormevik.BreezePanel.AddIn.Objects
 {
     using BreezePanel;
-    using Lormevik.BreezePanel.Shared.Interface;
 
     public class Suggestions
     {

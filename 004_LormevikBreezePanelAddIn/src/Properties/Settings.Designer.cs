@@ -13,5 +13,22 @@ namespace Lormevik.BreezePanel.AddIn.Properties
                 return defaultInstance;
             }
         }
+
+        /// <summary>
+        /// Whether the Breeze panel opens by itself when a document opens.
+        /// </summary>
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("False")]
+        public bool AutoStart
+        {
+            get
+            {
+                return ((bool)(this["AutoStart"]));
+            }
+            set
+            {
+                this["AutoStart"] = value;
+            }
+        }
     }
 }

@@ -6,6 +6,7 @@
  * Removal and navigation log their errors and continue, while creation logs and then rethrows.
  */
 using System;
+using System.Linq;
 using Microsoft.Office.Interop.Word;
 using Microsoft.Office.Tools.Word.Extensions;
 using Lormevik.BreezePanel.Shared;
@@ -124,6 +125,19 @@ namespace Lormevik.BreezePanel.AddIn.UtilWord
             }
         }
 
+        /// <summary>
+        /// Removes the allocation controls (tag "Allocation_...") of the collection, keeping their content.
+        /// </summary>
+        private static void RemoveContentControls(ContentControls contentControls)
+        {
+            foreach (ContentControl contentControl in contentControls.Cast<ContentControl>().ToList())
+            {
+                if (contentControl.Tag != null && contentControl.Tag.StartsWith("Allocation_"))
+                {
+                    contentControl.Delete(false);
+                }
+            }
+        }
 
         public static void NavigateToControl(string tag)
         {

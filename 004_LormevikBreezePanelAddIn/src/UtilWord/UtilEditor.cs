@@ -10,7 +10,6 @@
 using Microsoft.Office.Interop.Word;
 using Microsoft.Office.Tools.Word.Extensions;
 using Lormevik.BreezePanel.Shared;
-using Lormevik.BreezePanel.Shared.Objects;
 using System;
 using System.Collections.Generic;
 using Word = Microsoft.Office.Interop.Word;

@@ -38,7 +38,7 @@ namespace Lormevik.BreezePanel.AddIn.UtilWord
             try
             {
                 object usepassword = false;
-                object password = Constants.Passwords.DocumentProtectionPassword;
+                object password = Shared.Constants.Passwords.DocumentProtectionPassword;
                 object protectForms = false;
                 object noReset = false;
                 // Emails are lower-cased both here and when unprotecting, so the editor added here
@@ -86,7 +86,7 @@ namespace Lormevik.BreezePanel.AddIn.UtilWord
                 // An unprotected document is not changed and is not saved.
                 if (Globals.ThisAddIn.Application.ActiveDocument.ProtectionType != WdProtectionType.wdNoProtection)
                 {
-                    object password = Constants.Passwords.DocumentProtectionPassword;
+                    object password = Shared.Constants.Passwords.DocumentProtectionPassword;
                     Globals.ThisAddIn.Application.ActiveDocument.Unprotect(ref password);
 
                     // With a null or empty email, the document is only unprotected and saved, and

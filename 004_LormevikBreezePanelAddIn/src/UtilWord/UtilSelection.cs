@@ -154,6 +154,14 @@ namespace Lormevik.BreezePanel.AddIn.UtilWord
         }
 
         /// <summary>
+        /// True when the selection lies in a text box's story rather than the document's text.
+        /// </summary>
+        public static bool IsSelectionInTextBox()
+        {
+            return Globals.ThisAddIn.Application.ActiveWindow.Selection.StoryType == WdStoryType.wdTextFrameStory;
+        }
+
+        /// <summary>
         /// Determines if the word document has shapes or inlined shapes selected
         /// so it can be ensured that not any content is missing
         /// </summary>
