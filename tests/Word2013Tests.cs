@@ -1,82 +1,14 @@
-using System.Linq;
 using Microsoft.Office.Interop.Word;
 using Lormevik.BreezePanel.Word2013.UtilWord;
 using Xunit;
 
 namespace Lormevik.BreezePanel.Tests
 {
-    /// <summary>010 Word 2013 started in the host, each job typed as a user and the page would.</summary>
-    public class Word2013Tests
+    /// <summary>010 Word 2013 started in the host: the Word jobs, and what only it does.</summary>
+    public class Word2013Tests : WordJobs
     {
-        private const string AddIn = "Lormevik.BreezePanel.Word2013.dll";
-        private static readonly string[] SignIn = { "ribbon btnBreeze", "set textBoxServer http://breeze.test", "click buttonSignIn", "call OnLoginSuccess true" };
-        private readonly HostSession session = new HostSession();
-
-        private string Run(params string[] commands)
-        {
-            string file = session.WordDocument("plan.docx", "#Introduction", "P0.1 Describe the project. More text here.", "*Scope", "What is in scope? The work.");
-            return session.Run(AddIn, file, SignIn.Concat(commands).ToArray());
-        }
-
-        private static string After(string output, string command)
-        {
-            return output.Substring(output.IndexOf("> " + command + "\n") + command.Length + 3);
-        }
-
-        [Fact]
-        public void ThePaneOpensFromTheRibbonAndDescribesTheDocumentAndItsCoAuthors()
-        {
-            string output = Run("call GetAddinType", "call GetWordCount", "select Describe the project", "call GetTextSelection",
-                "call GetCoAuthoringUsers", "coauthor carl", "call GetCoAuthoringUsers", "call IsReadOnly");
-            Assert.Contains("task pane: Breeze Panel (329)", output);
-            Assert.Contains("=> word2013", output);
-            Assert.Contains("=> 20", output);
-            Assert.Contains("=> Describe the project", After(output, "call GetTextSelection"));
-            Assert.StartsWith("=> \n", After(output, "call GetTextSelection\n=> Describe the project\n> call GetCoAuthoringUsers"));
-            Assert.Matches("=> [^;\n]+;carl\n", After(output, "coauthor carl"));
-            Assert.Contains("=> False", After(output, "call IsReadOnly"));
-        }
-
-        [Fact]
-        public void AnAllocationIsAControlWithAnEditorAndFinalizingRemovesBothAndTheProtection()
-        {
-            string output = Run("select Describe the project", "call CreateAllocation \"P0.1 Describe\" ann@x.test Ann", "doc 1",
-                "call CanCreateAllocation Ann ann@x.test true bob@x.test", "call ProtectDocument bob@x.test", "call IsCurrentSelectionProtected carl@x.test",
-                "call FinalizeDocument", "doc");
-            string id = After(output, "call CreateAllocation \"P0.1 Describe\" ann@x.test Ann").Substring(3, 36);
-            Assert.Contains("control Allocation_" + id + " \"P0.1 Describe\": \"Describe the project\"", output);
-            Assert.Contains("editable by ann@x.test: \"Describe the project\"", output);
-            Assert.Contains("=> This selection has already been allocated to Ann", output);
-            Assert.Contains("=> True", After(output, "call IsCurrentSelectionProtected carl@x.test"));
-            string final = After(output, "call FinalizeDocument");
-            Assert.StartsWith("=> True", final);
-            Assert.DoesNotContain("control Allocation_", final);
-            Assert.DoesNotContain("editable by", final);
-            Assert.Contains("protection wdNoProtection", final);
-        }
-
-        [Fact]
-        public void TheIntelligentTitleIsTheSelectionOrTheHeadingAboveTheCursorAndASelectionIsPreviewed()
-        {
-            string output = Run("select Describe the project", "call IntelligentAllocationTitle", "call GetSuggestionStartAndEnd", "call GetSuggestionSummary", "select 60 60",
-                "call IntelligentAllocationTitle");
-            Assert.Contains("=> Describe the project", After(output, "call IntelligentAllocationTitle"));
-            Assert.Contains("<img alt=\"Preview extract\" src=\"", After(output, "call GetSuggestionStartAndEnd"));
-            Assert.StartsWith("=> <div>A preview of the first page of your selection appears below:</div>\n", After(output, "call GetSuggestionSummary"));
-            Assert.Contains("=> Introduction", After(output, "select 60 60"));
-        }
-
-        [Fact]
-        public void ReceivedDocumentsAreInsertedOnTheNextLineAsTextOrAsObjects()
-        {
-            string part = session.WordDocument("part.docx", "Inserted answer");
-            string output = Run("select 20 20", "call InsertMergedDocumentNextLine @" + part + " docx",
-                "call InsertMergedDocumentObjectNextLine @" + part + " docx", "doc");
-            string document = After(output, "doc");
-            Assert.Contains("\"P0.1 Describe the project. More text here.\"", document);
-            Assert.Contains("Inserted answer", document);
-            Assert.Contains("object at ", document);
-        }
+        protected override string AddIn { get { return "Lormevik.BreezePanel.Word2013.dll"; } }
+        protected override string AddinType { get { return "word2013"; } }
 
         [Fact]
         public void BreezePropertiesAreKeptAsOneCustomXmlPartAndReadBackWithDefaultsWhenAbsent()
