@@ -25,16 +25,18 @@ namespace Lormevik.BreezePanel.Tests
         }
 
         [Fact]
-        public void LeavingTheDocumentPausesOrCorrectsTheTrackedTimeOnlyWhenThePageTracksIt()
+        public void LeavingTheDocumentPausesOrCorrectsTheTrackedTimeOnlyWhenThePageTracksItAndNotForAnEmbeddedObject()
         {
             string other = session.WordDocument("other.docx", "Other");
             string output = Run("open " + other, "activate 1", "call GetDocumentEditTimeTracking true", "activate 2",
-                "call GetDocumentEditTimeTrackingAutoPause true", "activate 1", "doc 1");
+                "call GetDocumentEditTimeTrackingAutoPause true", "activate 1", "doc 1", "call GetDocumentEditTimeTrackingCOMObjects true",
+                "call InsertDocumentShapeObject " + other + " false", "select 0 1", "activate 1");
             // The page's timer calls (Document.InvokeScript) fail under Mono: the error shows the add-in made one.
             Assert.StartsWith("ok\n", After(output, "activate 1"));
             Assert.StartsWith("error: NullReferenceException", After(output, "activate 2"));
             Assert.StartsWith("error: NullReferenceException", After(output, "call GetDocumentEditTimeTrackingAutoPause true\nok\n> activate 1"));
             Assert.Contains("document " + other, After(output, "doc 1"));
+            Assert.StartsWith("ok\n", After(output, "select 0 1\nok\n> activate 1"));
         }
 
         [Fact]
