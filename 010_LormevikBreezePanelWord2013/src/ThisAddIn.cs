@@ -1,14 +1,8 @@
 using System;
 using System.IO;
 using System.Windows.Forms;
-using System.Collections.Generic;
-using System.Security.Cryptography;
-using System.Xml.Xsl;
-using System.Xml.XPath;
-using System.Xml.Schema;
 using System.Reflection;
 using System.Runtime.InteropServices;
-using System.Xml.Serialization;
 
 using Microsoft.Office.Interop.Word;
 using Microsoft.Office.Core;
@@ -20,7 +14,6 @@ using Office = Microsoft.Office.Core;
 
 using System.Security.Permissions;
 
-using Lormevik.BreezePanel;
 using Lormevik.BreezePanel.Word2013;
 using Lormevik.BreezePanel.Word2013.UtilWord;
 using Lormevik.BreezePanel.Word2013.Objects;

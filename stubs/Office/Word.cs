@@ -827,9 +827,9 @@ namespace Microsoft.Office.Interop.Word
         public int HomeKey(object Unit = null, object Extend = null) { return HomeKey(ref Unit, ref Extend); }
         public int EndKey(object Unit = null, object Extend = null) { return EndKey(ref Unit, ref Extend); }
 
-        /// <summary>Collapses the selection and moves it Count characters (one by default); collapsing counts as one.</summary>
         public int Move(ref object Unit, ref object Count) { return Move(Unit, Count); }
 
+        /// <summary>Collapses the selection and moves it Count characters (one by default); collapsing counts as one.</summary>
         public int Move(object Unit = null, object Count = null)
         {
             int count = Selection.Count(Count);
