@@ -4,6 +4,7 @@ using DocumentFormat.OpenXml.Packaging;
 using Lormevik.Breeze.Encrypt;
 using Xunit;
 using X = DocumentFormat.OpenXml.Spreadsheet;
+using static Lormevik.BreezePanel.Tests.HostSession;
 
 namespace Lormevik.BreezePanel.Tests
 {
@@ -17,11 +18,6 @@ namespace Lormevik.BreezePanel.Tests
         private string Run(string file, params string[] commands)
         {
             return session.Run(AddIn, file, SignIn.Concat(commands).ToArray());
-        }
-
-        private static string After(string output, string command)
-        {
-            return output.Substring(output.IndexOf("> " + command + "\n") + command.Length + 3);
         }
 
         [Fact]

@@ -1,6 +1,7 @@
 using System.Linq;
 using DocumentFormat.OpenXml.Packaging;
 using Xunit;
+using static Lormevik.BreezePanel.Tests.HostSession;
 
 namespace Lormevik.BreezePanel.Tests
 {
@@ -14,11 +15,6 @@ namespace Lormevik.BreezePanel.Tests
         private string Run(string file, params string[] commands)
         {
             return session.Run(AddIn, file, SignIn.Concat(commands).ToArray());
-        }
-
-        private static string After(string output, string command)
-        {
-            return output.Substring(output.IndexOf("> " + command + "\n") + command.Length + 3);
         }
 
         [Fact]

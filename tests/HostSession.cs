@@ -19,7 +19,23 @@ namespace Lormevik.BreezePanel.Tests
     {
         public readonly string Folder = Path.Combine(Path.GetTempPath(), "breeze-test-" + Guid.NewGuid().ToString("N"));
 
+        /// <summary>What a Word user types to open the pane and sign in (the page then reports success).</summary>
+        public static readonly string[] WordSignIn = { "ribbon btnBreeze", "set textBoxServer http://breeze.test", "click buttonSignIn", "call OnLoginSuccess true" };
+
         public HostSession() { Directory.CreateDirectory(Folder); }
+
+        /// <summary>The output that follows a command typed in the host.</summary>
+        public static string After(string output, string command)
+        {
+            return output.Substring(output.IndexOf("> " + command + "\n") + command.Length + 3);
+        }
+
+        /// <summary>Starts a Word add-in on a new plan.docx (a heading, a sentence, a bold line, a question, a table), signed in, and types the commands.</summary>
+        public string RunWordPlan(string addIn, params string[] commands)
+        {
+            string file = WordDocument("plan.docx", "#Introduction", "P0.1 Describe the project. More text here.", "*Scope", "What is in scope? The work.");
+            return Run(addIn, file, WordSignIn.Concat(commands).ToArray());
+        }
 
         public string Run(string addIn, string file, params string[] commands)
         {

@@ -1,5 +1,6 @@
 using System.Linq;
 using Xunit;
+using static Lormevik.BreezePanel.Tests.HostSession;
 
 namespace Lormevik.BreezePanel.Tests
 {
@@ -7,19 +8,9 @@ namespace Lormevik.BreezePanel.Tests
     public class Word2007Tests
     {
         private const string AddIn = "Lormevik.BreezePanel.Word2007.dll";
-        private static readonly string[] SignIn = { "ribbon btnBreeze", "set textBoxServer http://breeze.test", "click buttonSignIn", "call OnLoginSuccess true" };
         private readonly HostSession session = new HostSession();
 
-        private string Run(params string[] commands)
-        {
-            string file = session.WordDocument("plan.docx", "#Introduction", "P0.1 Describe the project. More text here.", "*Scope", "What is in scope? The work.");
-            return session.Run(AddIn, file, SignIn.Concat(commands).ToArray());
-        }
-
-        private static string After(string output, string command)
-        {
-            return output.Substring(output.IndexOf("> " + command + "\n") + command.Length + 3);
-        }
+        private string Run(params string[] commands) { return session.RunWordPlan(AddIn, commands); }
 
         [Fact]
         public void ThePaneOpensFromTheRibbonAndDescribesTheDocument()
@@ -44,7 +35,7 @@ namespace Lormevik.BreezePanel.Tests
             Assert.Contains("editable by ann@x.test: \"Describe the project\"", output);
             Assert.Contains("=> This selection has already been allocated to Ann", output);
 
-            string kept = session.Run(AddIn, session.Folder + "/plan.docx", SignIn.Concat(new[] { "select Describe the project",
+            string kept = session.Run(AddIn, session.Folder + "/plan.docx", WordSignIn.Concat(new[] { "select Describe the project",
                 "call CreateAllocation Title ann@x.test Ann", "call DeleteAllocation 00000000-0000-0000-0000-000000000000 ann@x.test", "doc" }).ToArray());
             Assert.Contains("control Allocation_", After(kept, "doc"));
         }

@@ -1,6 +1,7 @@
 using Microsoft.Office.Interop.Word;
 using Lormevik.BreezePanel.AddIn.UtilWord;
 using Xunit;
+using static Lormevik.BreezePanel.Tests.HostSession;
 
 namespace Lormevik.BreezePanel.Tests
 {

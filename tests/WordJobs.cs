@@ -1,26 +1,16 @@
-using System.Linq;
 using Xunit;
+using static Lormevik.BreezePanel.Tests.HostSession;
 
 namespace Lormevik.BreezePanel.Tests
 {
     /// <summary>The jobs the Word add-ins share, each typed in the host as a user and the page would; a subclass names the add-in.</summary>
     public abstract class WordJobs
     {
-        private static readonly string[] SignIn = { "ribbon btnBreeze", "set textBoxServer http://breeze.test", "click buttonSignIn", "call OnLoginSuccess true" };
         protected readonly HostSession session = new HostSession();
         protected abstract string AddIn { get; }
         protected abstract string AddinType { get; }
 
-        protected string Run(params string[] commands)
-        {
-            string file = session.WordDocument("plan.docx", "#Introduction", "P0.1 Describe the project. More text here.", "*Scope", "What is in scope? The work.");
-            return session.Run(AddIn, file, SignIn.Concat(commands).ToArray());
-        }
-
-        protected static string After(string output, string command)
-        {
-            return output.Substring(output.IndexOf("> " + command + "\n") + command.Length + 3);
-        }
+        protected string Run(params string[] commands) { return session.RunWordPlan(AddIn, commands); }
 
         [Fact]
         public void ThePaneOpensFromTheRibbonAndDescribesTheDocumentAndItsCoAuthors()
