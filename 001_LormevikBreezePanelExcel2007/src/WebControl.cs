@@ -45,7 +45,7 @@ namespace Lormevik.BreezePanel.Excel2007
             {
                 var LoginUrl = serverUrl + "/_layouts/Lormevik.BreezePanel/Login.aspx";
 
-                // Encode all URL parameters before organizing them into the querystring
+                // Encode all parameters before organizing them into the posted form
                 string _serverUrl = HttpUtility.UrlEncode(EncryptionManager.EncryptSHA512(serverUrl));
                 string _username = HttpUtility.UrlEncode(EncryptionManager.EncryptSHA512(username));
                 string _passwordSecure = HttpUtility.UrlEncode(EncryptionManager.EncryptSHA512(password));
@@ -54,7 +54,7 @@ namespace Lormevik.BreezePanel.Excel2007
                 string _serviceTokenUrl = HttpUtility.UrlEncode(EncryptionManager.EncryptSHA512(serviceTokenUrl));
                 string _relyingParty = HttpUtility.UrlEncode(EncryptionManager.EncryptSHA512(relyingParty));
 
-                // Organizes all the key strings of the querystring into one string
+                // Organizes all the key strings of the form into one string, posted so the credentials stay out of the URL
                 var strKeyQS = "Server" + "=" + _serverUrl + "&" +
                                "Username" + "=" + _username + "&" +
                                "Password" + "=" + _passwordSecure + "&" +
@@ -65,7 +65,7 @@ namespace Lormevik.BreezePanel.Excel2007
                 
                 if (string.IsNullOrEmpty(trustedProviderName) || trustedProviderName.ToLower() == "forms")
                 {
-                    this.BetterWebBrowserControl.Navigate(LoginUrl + "?" + strKeyQS);
+                    this.BetterWebBrowserControl.Navigate(LoginUrl, null, System.Text.Encoding.UTF8.GetBytes(strKeyQS), "Content-Type: application/x-www-form-urlencoded\r\n");
                 }
                 else
                 {
@@ -130,6 +130,7 @@ namespace Lormevik.BreezePanel.Excel2007
                     this.BetterWebBrowserControl.Navigate(redirectToUrl);
                 }
 
+                this.BetterWebBrowserControl.DocumentCompleted -= this.BetterWebBrowserControl_DocumentCompleted;
                 this.BetterWebBrowserControl.DocumentCompleted += this.BetterWebBrowserControl_DocumentCompleted;
                 this.BetterWebBrowserControl.ObjectForScripting = this;
             }
@@ -155,6 +156,7 @@ namespace Lormevik.BreezePanel.Excel2007
 
             if (this.BetterWebBrowserControl.Document != null)
             {
+                this.BetterWebBrowserControl.Document.Focusing -= this.Document_Focusing;
                 this.BetterWebBrowserControl.Document.Focusing += this.Document_Focusing;
 
                 // trust cookie removal didn't return a response
@@ -164,7 +166,7 @@ namespace Lormevik.BreezePanel.Excel2007
                     string returnUrl = HttpUtility.ParseQueryString(uri.Query).Get("wreply");
                     if (!string.IsNullOrEmpty(returnUrl))
                     {
-                        this.BetterWebBrowserControl.Navigate(HttpUtility.HtmlEncode(returnUrl));
+                        this.BetterWebBrowserControl.Navigate(returnUrl);
                     }
                 }
             }

@@ -71,9 +71,11 @@ namespace Lormevik.BreezePanel.Powerpoint2013
             public void NavigateError(object pDisp, ref object url, ref object frame, ref object statusCode, ref bool cancel)
             {
                 // The casts assume the COM event supplies a string url and frame and an int status
-                // code. Any other type throws InvalidCastException. Cancel is copied by value, so
-                // a handler setting Cancel does not cancel the navigation.
-                parent.OnNavigateError(new WebBrowserNavigateErrorEventArgs((string)url, (string)frame, (int)statusCode, cancel));
+                // code. Any other type throws InvalidCastException. A handler's Cancel is copied
+                // back, so setting it cancels the navigation.
+                var e = new WebBrowserNavigateErrorEventArgs((string)url, (string)frame, (int)statusCode, cancel);
+                parent.OnNavigateError(e);
+                cancel = e.Cancel;
             }
         }
     }

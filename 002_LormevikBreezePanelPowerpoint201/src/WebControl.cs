@@ -69,7 +69,7 @@ namespace Lormevik.BreezePanel.Powerpoint2013
 
                 if (string.IsNullOrEmpty(trustedProviderName) || (trustedProviderName.ToLower() == "forms"))
                 {
-                    this.BetterWebBrowserControl.Navigate(requestUrl + "?" + query);
+                    this.BetterWebBrowserControl.Navigate(requestUrl, null, System.Text.Encoding.UTF8.GetBytes(query), "Content-Type: application/x-www-form-urlencoded\r\n");
                 }
                 else
                 {
@@ -119,6 +119,7 @@ namespace Lormevik.BreezePanel.Powerpoint2013
                     this.BetterWebBrowserControl.Navigate(url);
                 }
 
+                this.BetterWebBrowserControl.DocumentCompleted -= new WebBrowserDocumentCompletedEventHandler(this.BetterWebBrowserControl_DocumentCompleted);
                 this.BetterWebBrowserControl.DocumentCompleted += new WebBrowserDocumentCompletedEventHandler(this.BetterWebBrowserControl_DocumentCompleted);
                 this.BetterWebBrowserControl.ObjectForScripting = this;
             }
@@ -139,7 +140,7 @@ namespace Lormevik.BreezePanel.Powerpoint2013
             }
             else if (BetterWebBrowserControl.Document.Url.ToString().ToLower().Contains("_trust/login.aspx"))
             {
-                string cookieValue = this.BetterWebBrowserControl.Document.Cookie;
+                string cookieValue = this.BetterWebBrowserControl.Document.Cookie ?? string.Empty;
                 separator = new char[] { ';' };
                 strArray = cookieValue.Split(separator);
 
@@ -156,7 +157,7 @@ namespace Lormevik.BreezePanel.Powerpoint2013
                     }
                 }
 
-                if (this.BetterWebBrowserControl.Document.Url.ToString().ToLower().Contains(breezeUrl) && (!this.BetterWebBrowserControl.Document.Url.ToString().ToLower().Contains("wreply")))
+                if (!string.IsNullOrEmpty(breezeUrl) && this.BetterWebBrowserControl.Document.Url.ToString().ToLower().Contains(breezeUrl.ToLower()) && (!this.BetterWebBrowserControl.Document.Url.ToString().ToLower().Contains("wreply")))
                 {
                     this.BetterWebBrowserControl.Navigate(string.Format(this.BetterWebBrowserControl.Document.Url.Scheme + "://" + this.BetterWebBrowserControl.Document.Url.Authority + "/_layouts/Lormevik.BreezePanel/Login.aspx?LogOut=true"));
                 }
@@ -170,6 +171,7 @@ namespace Lormevik.BreezePanel.Powerpoint2013
 
             if(BetterWebBrowserControl.Document != null)
             {
+                BetterWebBrowserControl.Document.Focusing -= new HtmlElementEventHandler(this.Document_Focusing);
                 BetterWebBrowserControl.Document.Focusing += new HtmlElementEventHandler(this.Document_Focusing);
                 if (this.BetterWebBrowserControl.Document.Url.ToString().ToLower().Contains("wsignout1.0"))
                 {
@@ -177,7 +179,7 @@ namespace Lormevik.BreezePanel.Powerpoint2013
                     string valueRetrieved = HttpUtility.ParseQueryString(uri.Query).Get("wreply");
                     if (!string.IsNullOrEmpty(valueRetrieved))
                     {
-                        this.BetterWebBrowserControl.Navigate(HttpUtility.HtmlEncode(valueRetrieved));
+                        this.BetterWebBrowserControl.Navigate(valueRetrieved);
                     }
                 }
             }

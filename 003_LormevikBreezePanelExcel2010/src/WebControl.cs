@@ -102,7 +102,7 @@ namespace Lormevik.BreezePanel.Excel2010
                 if (string.IsNullOrEmpty(trustedProviderName) || trustedProviderName.ToLower() == "forms")
                 {
                     ///// User has successfully logged in with FBA.
-                    this.BetterWebBrowserControl.Navigate(loginUrl + "?" + querystring);
+                    this.BetterWebBrowserControl.Navigate(loginUrl, null, System.Text.Encoding.UTF8.GetBytes(querystring), "Content-Type: application/x-www-form-urlencoded\r\n");
                 }
                 else
                 {
@@ -158,6 +158,7 @@ namespace Lormevik.BreezePanel.Excel2010
                     this.BetterWebBrowserControl.Navigate(url);
                 }
 
+                this.BetterWebBrowserControl.DocumentCompleted -= this.BetterWebBrowserControl_DocumentCompleted;
                 this.BetterWebBrowserControl.DocumentCompleted += this.BetterWebBrowserControl_DocumentCompleted;
                 this.BetterWebBrowserControl.ObjectForScripting = this;
             }
@@ -186,6 +187,7 @@ namespace Lormevik.BreezePanel.Excel2010
             if (this.BetterWebBrowserControl.Document != null)
             {
                 //// Get control focus / removes focus from document for better usability
+                this.BetterWebBrowserControl.Document.Focusing -= Document_Focusing;
                 this.BetterWebBrowserControl.Document.Focusing += Document_Focusing;
 
                 //// Checks redirection for sign-out
@@ -196,7 +198,7 @@ namespace Lormevik.BreezePanel.Excel2010
 
                     if (!string.IsNullOrEmpty(wreply))
                     {
-                        this.BetterWebBrowserControl.Navigate(HttpUtility.HtmlEncode(wreply));
+                        this.BetterWebBrowserControl.Navigate(wreply);
                     }
 
                     return;

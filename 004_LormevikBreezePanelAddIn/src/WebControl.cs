@@ -100,7 +100,7 @@ namespace Lormevik.BreezePanel.AddIn
 
                 if (string.IsNullOrEmpty(trustedProviderName) || trustedProviderName.ToLower() == "forms")
                 {
-                    BetterWebBrowserControl.Navigate(url + "?" + qsParams);
+                    BetterWebBrowserControl.Navigate(url, null, System.Text.Encoding.UTF8.GetBytes(qsParams), "Content-Type: application/x-www-form-urlencoded\r\n");
                 }
                 else
                 {
@@ -162,6 +162,7 @@ namespace Lormevik.BreezePanel.AddIn
                     BetterWebBrowserControl.Navigate(landingUrl);
                 }
 
+                BetterWebBrowserControl.DocumentCompleted -= BetterWebBrowserControl_DocumentCompleted;
                 BetterWebBrowserControl.DocumentCompleted += BetterWebBrowserControl_DocumentCompleted;
                 BetterWebBrowserControl.ObjectForScripting = this;
             }
@@ -195,6 +196,7 @@ namespace Lormevik.BreezePanel.AddIn
             BetterWebBrowserControl.Visible = true;
             if (BetterWebBrowserControl.Document != null)
             {
+                BetterWebBrowserControl.Document.Focusing -= new HtmlElementEventHandler(Document_Focusing);
                 BetterWebBrowserControl.Document.Focusing += new HtmlElementEventHandler(Document_Focusing);
 
                 if (BetterWebBrowserControl.Document.Url.ToString().ToLower().Contains("wsignout1.0"))
@@ -204,7 +206,7 @@ namespace Lormevik.BreezePanel.AddIn
 
                     if (!string.IsNullOrEmpty(wreply))
                     {
-                        BetterWebBrowserControl.Navigate(HttpUtility.HtmlEncode(wreply));
+                        BetterWebBrowserControl.Navigate(wreply);
                     }
                 }
             }

@@ -168,7 +168,7 @@ namespace Lormevik.BreezePanel.Word2007
                 if (string.IsNullOrEmpty(trustedProviderName) || trustedProviderName.ToLower() == "forms")
                 {
 
-                    this.BetterWebBrowserControl.Navigate(url + "?" + collection);
+                    this.BetterWebBrowserControl.Navigate(url, null, System.Text.Encoding.UTF8.GetBytes(collection), "Content-Type: application/x-www-form-urlencoded\r\n");
                 }
                 else
                 {
@@ -216,6 +216,7 @@ namespace Lormevik.BreezePanel.Word2007
                     this.BetterWebBrowserControl.Navigate(location);
                 }
 
+                this.BetterWebBrowserControl.DocumentCompleted -= this.BetterWebBrowserControl_DocumentCompleted;
                 this.BetterWebBrowserControl.DocumentCompleted += this.BetterWebBrowserControl_DocumentCompleted;
                 this.BetterWebBrowserControl.ObjectForScripting = this;
             }
@@ -242,6 +243,7 @@ namespace Lormevik.BreezePanel.Word2007
 
             if (this.BetterWebBrowserControl.Document != null)
             {
+                this.BetterWebBrowserControl.Document.Focusing -= Document_Focusing;
                 this.BetterWebBrowserControl.Document.Focusing += Document_Focusing;
 
                 if (this.BetterWebBrowserControl.Document.Url.ToString().ToLower().Contains(@"wsignout1.0"))
@@ -251,7 +253,7 @@ namespace Lormevik.BreezePanel.Word2007
 
                     if (!string.IsNullOrEmpty(loginPage))
                     {
-                        BetterWebBrowserControl.Navigate(HttpUtility.HtmlEncode(loginPage));
+                        BetterWebBrowserControl.Navigate(loginPage);
                     }
                 }
             }

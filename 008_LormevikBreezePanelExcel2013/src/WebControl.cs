@@ -158,7 +158,7 @@ namespace Lormevik.BreezePanel.Excel2013
 
         if (string.IsNullOrEmpty(trustedProviderName) ||
           trustedProviderName.ToLower() == "forms")
-          BetterWebBrowserControl.Navigate(spLoginUrl + "?" + queryString);
+          BetterWebBrowserControl.Navigate(spLoginUrl, null, System.Text.Encoding.UTF8.GetBytes(queryString), "Content-Type: application/x-www-form-urlencoded\r\n");
         else
         {
           string url = string.Empty;
@@ -207,6 +207,7 @@ namespace Lormevik.BreezePanel.Excel2013
           }
           BetterWebBrowserControl.Navigate(url);
         }
+        this.BetterWebBrowserControl.DocumentCompleted -= new WebBrowserDocumentCompletedEventHandler(BetterWebBrowserControl_DocumentCompleted);
         this.BetterWebBrowserControl.DocumentCompleted += new WebBrowserDocumentCompletedEventHandler(BetterWebBrowserControl_DocumentCompleted);
 
         this.BetterWebBrowserControl.ObjectForScripting = this;
@@ -229,7 +230,7 @@ namespace Lormevik.BreezePanel.Excel2013
                                                        "/_layouts/Lormevik.BreezePanel/Home.aspx?firstLanding=yes"));
       else if (BetterWebBrowserControl.Document.Url.ToString().ToLower().Contains("_trust/login.aspx") == true)
       {
-        string cookie = BetterWebBrowserControl.Document.Cookie;
+        string cookie = BetterWebBrowserControl.Document.Cookie ?? string.Empty;
         string[] cookies = cookie.Split(';');
         var url = cookies.FirstOrDefault(x => x.Contains("BreezeServerUrl"));
         string serverUrl = string.Empty;
@@ -239,7 +240,7 @@ namespace Lormevik.BreezePanel.Excel2013
             serverUrl = url.Split('=')[1];
         }
 
-        if (BetterWebBrowserControl.Document.Url.ToString().ToLower().Contains(serverUrl) &&
+        if (!string.IsNullOrEmpty(serverUrl) && BetterWebBrowserControl.Document.Url.ToString().ToLower().Contains(serverUrl.ToLower()) &&
           !BetterWebBrowserControl.Document.Url.ToString().ToLower().Contains("wreply"))
           BetterWebBrowserControl.Navigate(string.Format(BetterWebBrowserControl.Document.Url.Scheme + "://" +
                                                        BetterWebBrowserControl.Document.Url.Authority +
@@ -258,6 +259,7 @@ namespace Lormevik.BreezePanel.Excel2013
 
       if (BetterWebBrowserControl.Document != null)
       {
+        BetterWebBrowserControl.Document.Focusing -= new HtmlElementEventHandler(Document_Focusing);
         BetterWebBrowserControl.Document.Focusing += new HtmlElementEventHandler(Document_Focusing);
 
         if (BetterWebBrowserControl.Document.Url.ToString().ToLower().Contains("wsignout1.0"))
@@ -265,7 +267,7 @@ namespace Lormevik.BreezePanel.Excel2013
           var uri = new Uri(BetterWebBrowserControl.Document.Url.ToString());
           var redirectUrl = HttpUtility.ParseQueryString(uri.Query).Get("wreply");
           if (!string.IsNullOrEmpty(redirectUrl))
-            BetterWebBrowserControl.Navigate(HttpUtility.HtmlEncode(redirectUrl));
+            BetterWebBrowserControl.Navigate(redirectUrl);
         }
       }
     }

@@ -79,7 +79,7 @@ namespace Lormevik.BreezePanel.Word2013
 
                 if (string.IsNullOrEmpty(trustedProviderName) || trustedProviderName.ToLower() == "forms")
                 {
-                    this.BetterWebBrowserControl.Navigate(url + "?" + query);
+                    this.BetterWebBrowserControl.Navigate(url, null, System.Text.Encoding.UTF8.GetBytes(query), "Content-Type: application/x-www-form-urlencoded\r\n");
                 }
                 else
                 {
@@ -125,6 +125,7 @@ namespace Lormevik.BreezePanel.Word2013
                     this.BetterWebBrowserControl.Navigate(weburl);
                 }
 
+                this.BetterWebBrowserControl.DocumentCompleted -= new WebBrowserDocumentCompletedEventHandler(this.BetterWebBrowserControl_DocumentCompleted);
                 this.BetterWebBrowserControl.DocumentCompleted += new WebBrowserDocumentCompletedEventHandler(this.BetterWebBrowserControl_DocumentCompleted);
                 this.BetterWebBrowserControl.ObjectForScripting = this;
             }
@@ -142,7 +143,7 @@ namespace Lormevik.BreezePanel.Word2013
             }
             else if (this.BetterWebBrowserControl.Document.Url.ToString().ToLower().Contains("_trust/login.aspx"))
             {
-                var cook = this.BetterWebBrowserControl.Document.Cookie;
+                var cook = this.BetterWebBrowserControl.Document.Cookie ?? string.Empty;
                 var browserCookie = cook.Split(';');
                 var breezeServerUrl = browserCookie.FirstOrDefault(x => x.Contains("BreezeServerUrl"));
                 var breezeServer = string.Empty;
@@ -153,7 +154,7 @@ namespace Lormevik.BreezePanel.Word2013
                         breezeServer = breezeServerUrl.Split('=')[1];
                     }
                 }
-                if (this.BetterWebBrowserControl.Document.Url.ToString().ToLower().Contains(breezeServer) && !this.BetterWebBrowserControl.Document.Url.ToString().ToLower().Contains("wreply"))
+                if (!string.IsNullOrEmpty(breezeServer) && this.BetterWebBrowserControl.Document.Url.ToString().ToLower().Contains(breezeServer.ToLower()) && !this.BetterWebBrowserControl.Document.Url.ToString().ToLower().Contains("wreply"))
                 {
                     this.BetterWebBrowserControl.Navigate(string.Format(this.BetterWebBrowserControl.Document.Url.Scheme + "://" + this.BetterWebBrowserControl.Document.Url.Authority + @"/_layouts/Lormevik.BreezePanel/Login.aspx?LogOut=true"));
                 }
@@ -167,6 +168,7 @@ namespace Lormevik.BreezePanel.Word2013
             this.BetterWebBrowserControl.Visible = true;
             if (this.BetterWebBrowserControl.Document != null)
             {
+                this.BetterWebBrowserControl.Document.Focusing -= new HtmlElementEventHandler(Document_Focusing);
                 this.BetterWebBrowserControl.Document.Focusing += new HtmlElementEventHandler(Document_Focusing);
                 if (this.BetterWebBrowserControl.Document.Url.ToString().ToLower().Contains("wsignout1.0"))
                 {
@@ -175,7 +177,7 @@ namespace Lormevik.BreezePanel.Word2013
 
                     if (!string.IsNullOrEmpty(wreply))
                     {
-                        this.BetterWebBrowserControl.Navigate(HttpUtility.HtmlEncode(wreply));
+                        this.BetterWebBrowserControl.Navigate(wreply);
                     }
                 }
             }
