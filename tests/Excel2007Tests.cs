@@ -58,15 +58,15 @@ namespace Lormevik.BreezePanel.Tests
         public void DocumentsAreInsertedAsObjectsAndExtractedProtected()
         {
             string book = session.Workbook("Plan.xlsx");
-            string merged = session.Workbook("Merged.xlsx", null, true, "A1", "merged");
+            string merged = session.Workbook("Merged.xlsx", null, false, "A1", "merged");
             string output = Run(book, "select B2", "call InsertMergedDocumentObject @" + merged + " xlsx", "doc", "call ExtractMergedDocument @" + merged + " ExternalSearch xlsx", "doc");
             Assert.Contains("shape Object 1 at B2 embedded", output);
             Assert.Contains("task pane: none shown", output);
-            Assert.Contains("password: yes, protected: structure=True windows=True", output);
+            Assert.Contains("protected: structure=True windows=True", output);
         }
 
         [Fact]
-        public void ProtectionFollowsTheWorkbookPassword()
+        public void ProtectionFollowsTheWorkbookProtection()
         {
             string output = Run(session.Workbook("Locked.xlsx", null, true), "call IsDocumentProtected", "new", "call IsCurrentSelectionProtected ann@breeze.test");
             Assert.Contains("> call IsDocumentProtected\n=> True", output);

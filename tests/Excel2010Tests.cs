@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using DocumentFormat.OpenXml.Packaging;
 using Lormevik.Breeze.Encrypt;
 using Xunit;
@@ -30,6 +31,14 @@ namespace Lormevik.BreezePanel.Tests
             Assert.DoesNotContain("lblURL", After(output, "pane 1").Split('>')[0]);
             Assert.DoesNotContain("lblURL", After(output, "pane 2").Split('>')[0]);
             Assert.Contains("lblURL: Breeze URL", After(output, "pane 3"));
+        }
+
+        [Fact]
+        public void ClosingTheLastWorkbookRemovesThePaneAndTheNextWorkbookOpensWithoutAnError()
+        {
+            string output = Run(session.Workbook("Plan.xlsx"), "close", "new", "doc");
+            Assert.Contains("> close\ntask pane: none shown\nok\n> new\nok\n", output);
+            Assert.DoesNotContain("message box", output);
         }
 
         [Fact]
@@ -128,22 +137,26 @@ namespace Lormevik.BreezePanel.Tests
         public void DocumentsAreInsertedAsObjectsAndExtractedSideBySide()
         {
             string book = session.Workbook("Plan.xlsx");
-            string merged = session.Workbook("Merged.xlsx", null, true, "A1", "merged");
+            string merged = session.Workbook("Merged.xlsx", null, false, "A1", "merged");
             string output = Run(book, "call InsertDocumentShapeObject " + merged + " true", "select C3", "call InsertMergedDocumentObjectNextLine @" + merged + " xlsx",
-                "call InsertDownloadedPdfObject @" + merged + " false", "doc", "call ExtractMergedDocument @" + merged + " Search xlsx", "doc", "ribbon btnBreeze");
+                "call InsertDownloadedPdfObject @" + merged + " false", "call InsertDownloadedPdfObject @" + merged + " true", "doc",
+                "call ExtractMergedDocument @" + merged + " Search xlsx", "doc", "ribbon btnBreeze", "call IsDocumentProtected");
             Assert.Contains("shape Object 1 at A1 linked to " + merged, output);
             Assert.Contains("shape Object 2 at C4 embedded, " + new FileInfo(merged).Length + " bytes", output);
             Assert.Contains("shape Object 3 at C4 embedded", output);
+            // The linked PDF's file stays for the link to read.
+            Assert.True(File.Exists(Regex.Match(output, "shape Object 4 at C4 linked to (\\S+)").Groups[1].Value));
             string extracted = After(output, "call ExtractMergedDocument @" + merged + " Search xlsx");
             Assert.Contains("task pane: none shown", extracted);
             Assert.Contains("side by side: Plan.xlsx | Breeze", extracted);
-            Assert.Contains("password: yes, protected: structure=True windows=True", extracted);
+            Assert.Contains("protected: structure=True windows=True", extracted);
+            Assert.Contains("> call IsDocumentProtected\n=> True", extracted);
             Assert.Contains("A1 = merged", extracted);
             Assert.Contains("task pane: Breeze Panel (650)", extracted);
         }
 
         [Fact]
-        public void ProtectionFollowsTheWorkbookPasswordAndNeedsAnOpenWorkbook()
+        public void ProtectionFollowsTheWorkbookProtectionAndNeedsAnOpenWorkbook()
         {
             string locked = session.Workbook("Locked.xlsx", null, true);
             string output = Run(locked, "call IsDocumentProtected", "call IsCurrentSelectionProtected ann@breeze.test", "new", "call IsDocumentProtected",
@@ -175,6 +188,21 @@ namespace Lormevik.BreezePanel.Tests
             Assert.DoesNotContain("name Breeze", output);
             Assert.Contains("error: Exception: NavigateAllocationRange: AllocationRange with ControlID: " + id.Substring(31, 34) + " could not be found.", output);
             Assert.Contains("error: Exception: Breeze Excel Allocations - ControlID: Allocation1, does not contain a Header Range.", output);
+        }
+
+        [Fact]
+        public void AnAllocationWhoseCellsWereDeletedHasNoAddressAndDeletesWithoutAnError()
+        {
+            string book = session.Workbook("Plan.xlsx");
+            string output = Run(book, "call CreateAllocationRanges Sheet1!$A$1:$C$1 Sheet1!$A$2:$C$5 Data!$A$1", "call SaveDocument");
+            string id = After(output, "call CreateAllocationRanges Sheet1!$A$1:$C$1 Sheet1!$A$2:$C$5 Data!$A$1").Substring(3).Split('\n')[0];
+            // As Excel keeps the names once their rows are deleted.
+            using (var saved = SpreadsheetDocument.Open(book, true))
+                foreach (var name in saved.WorkbookPart.Workbook.DefinedNames.Elements<X.DefinedName>()) name.Text = "Sheet1!#REF!";
+
+            output = Run(book, "call GetHeaderRangeAddress " + id, "call DeleteAllocation " + id);
+            Assert.Contains("> call GetHeaderRangeAddress " + id + "\n=> \n", output);
+            Assert.Contains("> call DeleteAllocation " + id + "\nok\n", output);
         }
 
         [Fact]

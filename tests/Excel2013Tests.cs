@@ -56,16 +56,16 @@ namespace Lormevik.BreezePanel.Tests
         [Fact]
         public void DocumentsAreInsertedAsObjectsAndExtractedProtected()
         {
-            string merged = session.Workbook("Merged.xlsx", null, true, "A1", "merged");
+            string merged = session.Workbook("Merged.xlsx", null, false, "A1", "merged");
             string output = Run(session.Workbook("Plan.xlsx"), "select C3", "call InsertMergedDocumentObjectNextLine @" + merged + " xlsx", "doc",
                 "call ExtractMergedDocument @" + merged + " Search xlsx", "doc", "ribbon btnBreeze");
             Assert.Contains("shape Object 1 at C4 embedded", output);
-            Assert.Contains("password: yes, protected: structure=True windows=True", output);
+            Assert.Contains("protected: structure=True windows=True", output);
             Assert.Contains("task pane: Breeze Panel (650)", output);
         }
 
         [Fact]
-        public void ProtectionFollowsThePasswordAndNeedsAnOpenWorkbook()
+        public void ProtectionFollowsTheWorkbookProtectionAndNeedsAnOpenWorkbook()
         {
             string output = Run(session.Workbook("Locked.xlsx", null, true), "call IsDocumentProtected", "new", "activate Locked.xlsx", "close", "close",
                 "call IsCurrentSelectionProtected ann@breeze.test");

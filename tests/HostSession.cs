@@ -83,8 +83,8 @@ namespace Lormevik.BreezePanel.Tests
         }
 
         /// <summary>A workbook with the given cells on Sheet1 (and a Data sheet), optionally a Breeze document
-        /// (a "Project ID" content type property) and saved with a password to modify it.</summary>
-        public string Workbook(string name, string projectId = null, bool password = false, params string[] cells)
+        /// (a "Project ID" content type property) and saved with its structure protected by a password.</summary>
+        public string Workbook(string name, string projectId = null, bool locked = false, params string[] cells)
         {
             string path = Path.Combine(Folder, name);
             using (var document = SpreadsheetDocument.Create(path, SpreadsheetDocumentType.Workbook))
@@ -107,7 +107,7 @@ namespace Lormevik.BreezePanel.Tests
                     sheets.Append(new X.Sheet { Name = sheetName, SheetId = (uint)sheets.Count() + 1, Id = part.GetIdOfPart(sheetPart) });
                 }
                 part.Workbook = new X.Workbook();
-                if (password) part.Workbook.Append(new X.FileSharing { UserName = "breeze", ReservationPassword = "CBEB" });
+                if (locked) part.Workbook.Append(new X.WorkbookProtection { WorkbookPassword = "CBEB", LockStructure = true });
                 part.Workbook.Append(sheets);
                 if (projectId != null) WriteProjectId(part.AddCustomXmlPart(CustomXmlPartType.CustomXml), projectId);
             }

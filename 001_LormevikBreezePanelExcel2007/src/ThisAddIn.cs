@@ -181,7 +181,7 @@ namespace Lormevik.BreezePanel.Excel2007
             try
             {
                 // confim breeze document first if it is open
-                if ((_breezePanelControl != null) && _breezeTaskPane.Visible)
+                if ((_breezePanelControl != null) && (_breezeTaskPane != null) && _breezeTaskPane.Visible)
                 {
                     // Skipped while a shape is being inserted, because that insert can activate a
                     // workbook and rebuilding the pane here would replace the panel mid-insert.
@@ -277,6 +277,7 @@ namespace Lormevik.BreezePanel.Excel2007
         /// </summary>
         public void InsertMergedDocument(byte[] documentBytes, string fileType)
         {
+            Microsoft.Office.Interop.Word.Application wordApp = null;
             try
             {
                 if (_fileMgr != null)
@@ -291,7 +292,7 @@ namespace Lormevik.BreezePanel.Excel2007
                     object bValueVisible = true;
                     object doc = docFileName;
 
-                    Microsoft.Office.Interop.Word.Application wordApp = new Microsoft.Office.Interop.Word.Application();
+                    wordApp = new Microsoft.Office.Interop.Word.Application();
                     wordApp.Visible = false;
 
                     // The third argument opens the file read-only and the twelfth opens it
@@ -325,7 +326,12 @@ namespace Lormevik.BreezePanel.Excel2007
                     System.Runtime.InteropServices.Marshal.ReleaseComObject(wordApp);
                 }
             }
-            catch (Exception) { }
+            catch (Exception)
+            {
+                // A failed step leaves the hidden Word running with the document open.
+                object missing = System.Reflection.Missing.Value;
+                if (wordApp != null) wordApp.Quit(ref missing, ref missing, ref missing);
+            }
             finally
             {
                 // Runs whether or not the conversion succeeded, so the temporary document and text
@@ -341,6 +347,7 @@ namespace Lormevik.BreezePanel.Excel2007
         /// </summary>
         public void InsertMergedDocumentNextLine(byte[] documentBytes, string fileType)
         {
+            Microsoft.Office.Interop.Word.Application wordApp = null;
             try
             {
                 if (_fileMgr != null)
@@ -354,7 +361,7 @@ namespace Lormevik.BreezePanel.Excel2007
                     object bValueVisible = true;
                     object doc = docFileName;
 
-                    Microsoft.Office.Interop.Word.Application wordApp = new Microsoft.Office.Interop.Word.Application
+                    wordApp = new Microsoft.Office.Interop.Word.Application
                     {
                         Visible = false
                     };
@@ -391,7 +398,12 @@ namespace Lormevik.BreezePanel.Excel2007
                     System.Runtime.InteropServices.Marshal.ReleaseComObject(wordApp);
                 }
             }
-            catch (Exception) { }
+            catch (Exception)
+            {
+                // A failed step leaves the hidden Word running with the document open.
+                object missing = System.Reflection.Missing.Value;
+                if (wordApp != null) wordApp.Quit(ref missing, ref missing, ref missing);
+            }
             finally
             {
                 _fileMgr.Cleanup();
@@ -429,6 +441,8 @@ namespace Lormevik.BreezePanel.Excel2007
                 File.WriteAllBytes(pdfFileName, documentBytes);
 
                 InsertDocumentShapeObject(pdfFileName, linkToFile);
+                // A linked shape reads this file, so no cleanup may delete it.
+                if (linkToFile) _fileMgr.Files.Remove(pdfFileName);
               }
             }
             catch (Exception) { }

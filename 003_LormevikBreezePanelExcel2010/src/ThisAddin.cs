@@ -180,7 +180,7 @@ namespace Lormevik.BreezePanel.Excel2010
             try
             {
                 // confim breeze document first if it is open
-                if ((_breezePanelControl != null) && _breezeTaskPane.Visible)
+                if ((_breezePanelControl != null) && (_breezeTaskPane != null) && _breezeTaskPane.Visible)
                 {
                     // Skipped while a shape is being inserted, because that insert can activate a
                     // workbook and rebuilding the pane here would replace the panel mid-insert.
@@ -276,6 +276,7 @@ namespace Lormevik.BreezePanel.Excel2010
         /// </summary>
         public void InsertMergedDocument(byte[] documentBytes, string fileType)
         {
+            Microsoft.Office.Interop.Word.Application wordApp = null;
             try
             {
                 if (_fileMgr != null)
@@ -290,7 +291,7 @@ namespace Lormevik.BreezePanel.Excel2010
                     object bValueVisible = true;
                     object doc = docFileName;
 
-                    Microsoft.Office.Interop.Word.Application wordApp = new Microsoft.Office.Interop.Word.Application();
+                    wordApp = new Microsoft.Office.Interop.Word.Application();
                     wordApp.Visible = false;
 
                     // The third argument opens the file read-only and the twelfth opens it
@@ -324,7 +325,12 @@ namespace Lormevik.BreezePanel.Excel2010
                     System.Runtime.InteropServices.Marshal.ReleaseComObject(wordApp);
                 }
             }
-            catch (Exception) { }
+            catch (Exception)
+            {
+                // A failed step leaves the hidden Word running with the document open.
+                object missing = System.Reflection.Missing.Value;
+                if (wordApp != null) wordApp.Quit(ref missing, ref missing, ref missing);
+            }
             finally
             {
                 // Runs whether or not the conversion succeeded, so the temporary document and text
@@ -340,6 +346,7 @@ namespace Lormevik.BreezePanel.Excel2010
         /// </summary>
         public void InsertMergedDocumentNextLine(byte[] documentBytes, string fileType)
         {
+            Microsoft.Office.Interop.Word.Application wordApp = null;
             try
             {
                 if (_fileMgr != null)
@@ -353,7 +360,7 @@ namespace Lormevik.BreezePanel.Excel2010
                     object bValueVisible = true;
                     object doc = docFileName;
 
-                    Microsoft.Office.Interop.Word.Application wordApp = new Microsoft.Office.Interop.Word.Application
+                    wordApp = new Microsoft.Office.Interop.Word.Application
                     {
                         Visible = false
                     };
@@ -390,7 +397,12 @@ namespace Lormevik.BreezePanel.Excel2010
                     System.Runtime.InteropServices.Marshal.ReleaseComObject(wordApp);
                 }
             }
-            catch (Exception) { }
+            catch (Exception)
+            {
+                // A failed step leaves the hidden Word running with the document open.
+                object missing = System.Reflection.Missing.Value;
+                if (wordApp != null) wordApp.Quit(ref missing, ref missing, ref missing);
+            }
             finally
             {
                 _fileMgr.Cleanup();
@@ -428,6 +440,8 @@ namespace Lormevik.BreezePanel.Excel2010
                 File.WriteAllBytes(pdfFileName, documentBytes);
 
                 InsertDocumentShapeObject(pdfFileName, linkToFile);
+                // A linked shape reads this file, so no cleanup may delete it.
+                if (linkToFile) _fileMgr.Files.Remove(pdfFileName);
               }
             }
             catch (Exception) { }

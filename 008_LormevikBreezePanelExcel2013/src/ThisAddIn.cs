@@ -224,6 +224,7 @@ namespace Lormevik.BreezePanel.Excel2013
         /// </summary>
         public void InsertMergedDocument(byte[] documentBytes, string fileType)
         {
+            Microsoft.Office.Interop.Word.Application wordApp = null;
             try
             {
                 if (_fileMgr != null)
@@ -238,7 +239,7 @@ namespace Lormevik.BreezePanel.Excel2013
                     object bValueVisible = true;
                     object doc = docFileName;
 
-                    Microsoft.Office.Interop.Word.Application wordApp = new Microsoft.Office.Interop.Word.Application();
+                    wordApp = new Microsoft.Office.Interop.Word.Application();
                     wordApp.Visible = false;
 
                     // The third argument opens the file read-only and the twelfth opens it
@@ -272,7 +273,12 @@ namespace Lormevik.BreezePanel.Excel2013
                     System.Runtime.InteropServices.Marshal.ReleaseComObject(wordApp);
                 }
             }
-            catch (Exception) { }
+            catch (Exception)
+            {
+                // A failed step leaves the hidden Word running with the document open.
+                object missing = System.Reflection.Missing.Value;
+                if (wordApp != null) wordApp.Quit(ref missing, ref missing, ref missing);
+            }
             finally
             {
                 // Runs whether or not the conversion succeeded, so the temporary document and text
@@ -288,6 +294,7 @@ namespace Lormevik.BreezePanel.Excel2013
         /// </summary>
         public void InsertMergedDocumentNextLine(byte[] documentBytes, string fileType)
         {
+            Microsoft.Office.Interop.Word.Application wordApp = null;
             try
             {
                 if (_fileMgr != null)
@@ -301,7 +308,7 @@ namespace Lormevik.BreezePanel.Excel2013
                     object bValueVisible = true;
                     object doc = docFileName;
 
-                    Microsoft.Office.Interop.Word.Application wordApp = new Microsoft.Office.Interop.Word.Application
+                    wordApp = new Microsoft.Office.Interop.Word.Application
                     {
                         Visible = false
                     };
@@ -338,7 +345,12 @@ namespace Lormevik.BreezePanel.Excel2013
                     System.Runtime.InteropServices.Marshal.ReleaseComObject(wordApp);
                 }
             }
-            catch (Exception) { }
+            catch (Exception)
+            {
+                // A failed step leaves the hidden Word running with the document open.
+                object missing = System.Reflection.Missing.Value;
+                if (wordApp != null) wordApp.Quit(ref missing, ref missing, ref missing);
+            }
             finally
             {
                 _fileMgr.Cleanup();
@@ -376,6 +388,8 @@ namespace Lormevik.BreezePanel.Excel2013
                 File.WriteAllBytes(pdfFileName, documentBytes);
 
                 InsertDocumentShapeObject(pdfFileName, linkToFile);
+                // A linked shape reads this file, so no cleanup may delete it.
+                if (linkToFile) _fileMgr.Files.Remove(pdfFileName);
               }
             }
             catch (Exception) { }

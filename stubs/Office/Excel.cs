@@ -798,7 +798,7 @@ namespace Microsoft.Office.Tools.Excel
         private readonly Microsoft.Office.Interop.Excel.Workbook workbook;
         internal Workbook(Microsoft.Office.Interop.Excel.Workbook workbook) { this.workbook = workbook; }
 
-        public bool HasPassword { get { return workbook.HasPassword; } }
+        public bool ProtectStructure { get { return workbook.ProtectStructure; } }
         public event EventHandler Shutdown;
 
         internal void OnShutdown()

@@ -293,10 +293,10 @@ namespace Lormevik.BreezePanel.Excel2007.Objects
                         if (name.Name == rangeName)
                         {
                             var xlValue = name.Value;
-                            // Names whose value is exactly the broken-reference text "=#REF!#REF!"
+                            // Names whose value holds the broken-reference text "#REF!"
                             // are skipped, so their RefersToRange is never read and the method
                             // falls through to an empty result.
-                            if (xlValue != "=#REF!#REF!")
+                            if (!xlValue.Contains("#REF!"))
                             {
                                 // get the address of the range
                                 var xlAddress = name.RefersToRange.Cells.get_Address(true, true, XlReferenceStyle.xlA1, para1, para1);
@@ -606,7 +606,7 @@ namespace Lormevik.BreezePanel.Excel2007.Objects
                         if (name.Name == rangeName)
                         {
                             var xlValue = name.Value;
-                            if (xlValue != "=#REF!#REF!")
+                            if (!xlValue.Contains("#REF!"))
                             {
                                 // get the address of the range
                                 var xlAddress = name.RefersToRange.Cells.get_Address(true, true, XlReferenceStyle.xlA1, para1, para1);
@@ -663,7 +663,7 @@ namespace Lormevik.BreezePanel.Excel2007.Objects
                             if (name.Name == rangeName)
                             {
                                 var xlValue = name.Value;
-                                if (xlValue != "=#REF!#REF!")
+                                if (!xlValue.Contains("#REF!"))
                                 {
                                     // get the address of the range
                                     var xlAddress = name.RefersToRange.Cells.get_Address(true, true, XlReferenceStyle.xlA1, para1, para1);

@@ -21,7 +21,7 @@ namespace Lormevik.BreezePanel.Excel2007.UtilExcel
                 object useUserInterfaceOnly = true;
                 object allowFiltering = true;
 
-                if (document.HasPassword)
+                if (!document.ProtectStructure)
                 {
                     document.Protect(documentProtectionPassword, useUserInterfaceOnly, allowFiltering);
 
@@ -41,7 +41,7 @@ namespace Lormevik.BreezePanel.Excel2007.UtilExcel
         {
             try
             {
-                if (Globals.ThisAddIn.Application.ActiveWorkbook.HasPassword)
+                if (Globals.ThisAddIn.Application.ActiveWorkbook.ProtectStructure)
                 {
                     object documentProtectionPassword = Passwords.DocumentProtectionPassword;
                     Globals.ThisAddIn.Application.ActiveWorkbook.Unprotect(documentProtectionPassword);
@@ -61,7 +61,7 @@ namespace Lormevik.BreezePanel.Excel2007.UtilExcel
             {
                 Microsoft.Office.Tools.Excel.Workbook vsto = Globals.ThisAddIn.Application.ActiveWorkbook.GetVstoObject();
 
-                if (vsto.HasPassword)
+                if (vsto.ProtectStructure)
                 {
                     return true;
                 }

@@ -279,9 +279,9 @@ namespace Lormevik.BreezePanel.Excel2010.Objects
                     {
                         if (name.Name == rangeName)
                         {
-                            // A name whose target was deleted has this value. Calling
+                            // A name whose target was deleted holds #REF! in its value. Calling
                             // RefersToRange on it would throw, so it is skipped.
-                            if (name.Value != "=#REF!#REF!")
+                            if (!name.Value.Contains("#REF!"))
                             {
                                 String address = name.RefersToRange.Cells.get_Address(true, true, XlReferenceStyle.xlA1, missing, missing);
                                 // get the owner worksheet for the range
@@ -553,7 +553,7 @@ namespace Lormevik.BreezePanel.Excel2010.Objects
                     {
                         if (name.Name == rangeName)
                         {
-                            if (name.Value != "=#REF!#REF!")
+                            if (!name.Value.Contains("#REF!"))
                             {
                                 String address = name.RefersToRange.Cells.get_Address(true, true, XlReferenceStyle.xlA1, missing, missing);
 
@@ -605,7 +605,7 @@ namespace Lormevik.BreezePanel.Excel2010.Objects
                         {
                             if (name.Name == rangeName)
                             {
-                                if (name.Value != "=#REF!#REF!")
+                                if (!name.Value.Contains("#REF!"))
                                 {
                                     String address =
                                         name.RefersToRange.Cells.get_Address(true, true, XlReferenceStyle.xlA1, missing,

@@ -22,9 +22,9 @@ namespace Lormevik.BreezePanel.Excel2010.UtilExcel {
                 object confirmPassword = true;
                 object recommendReadOnly = true;
 
-                // Protection is applied only when the workbook already has a password; otherwise
+                // Protection is applied only when the workbook is not protected yet; otherwise
                 // nothing happens and SaveRequired is left as is.
-                if (document.HasPassword) {
+                if (!document.ProtectStructure) {
                     document.Protect(protectionPasswordObject ,
                         confirmPassword ,
                         recommendReadOnly);
@@ -46,7 +46,7 @@ namespace Lormevik.BreezePanel.Excel2010.UtilExcel {
         /// </summary>
         public static void UnProtectDocument() {
             try {
-                if (Globals.ThisAddIn.Application.ActiveWorkbook.HasPassword) {
+                if (Globals.ThisAddIn.Application.ActiveWorkbook.ProtectStructure) {
                     object protectionPasswordObject = Passwords.DocumentProtectionPassword;
                     Globals.ThisAddIn.Application.ActiveWorkbook.Unprotect(protectionPasswordObject);
                     // Unprotecting always marks a save as pending, unlike protecting, which
@@ -65,7 +65,7 @@ namespace Lormevik.BreezePanel.Excel2010.UtilExcel {
         public static bool IsDocumentProtected() {
             try {
                 Microsoft.Office.Tools.Excel.Workbook document = ((Workbook) Globals.ThisAddIn.Application.ActiveWorkbook).GetVstoObject();
-                if (document.HasPassword) {
+                if (document.ProtectStructure) {
                     return true;
                 }
             } catch(Exception) {

@@ -173,7 +173,7 @@ namespace Lormevik.BreezePanel.Excel2013.Objects
                 var allocationRangeName = GetAllocationRangeName(controlId);
                 var previewRangeName = GetPreviewRangeName(controlId);
                 // This lookup is limited to the active workbook; a missing allocation name, or one
-                // whose value is "=#REF!#REF!", leaves all three names untouched.
+                // whose value holds "#REF!", leaves all three names untouched.
                 Range allocation = GetNamedRange(allocationRangeName);
                 if (!ReferenceEquals(allocation, null))
                 {
@@ -307,10 +307,10 @@ namespace Lormevik.BreezePanel.Excel2013.Objects
                         if (name.Name == rangeName)
                         {
                             string nameValue = name.Value;
-                            // A name whose value is "=#REF!#REF!" no longer points to any cells,
+                            // A name whose value holds "#REF!" no longer points to any cells,
                             // and reading RefersToRange on it would fail, so such a name is
                             // treated as not found.
-                            if (nameValue != "=#REF!#REF!")
+                            if (!nameValue.Contains("#REF!"))
                             {
                                 // The true, true arguments make both the row and the column
                                 // absolute, so rangeValue has the form $A$1:$B$2 and can be
@@ -362,7 +362,7 @@ namespace Lormevik.BreezePanel.Excel2013.Objects
                 throw;
             }
             // This is reached when the workbook has no names, when no name matches, or when the
-            // only match has a "=#REF!#REF!" value.
+            // only match has a "#REF!" value.
             return string.Empty;
         }
 
@@ -458,7 +458,7 @@ namespace Lormevik.BreezePanel.Excel2013.Objects
                         // regions may share cells with a new allocation selection.
                         if (!ReferenceEquals(name.Name, null) && name.Name.Contains("BreezeAllocation_"))
                         {
-                            // GetNamedRange skips names whose value is "=#REF!#REF!", so broken
+                            // GetNamedRange skips names whose value holds "#REF!", so broken
                             // allocation names are passed over here instead of failing on
                             // RefersToRange below.
                             Range nameRange = GetNamedRange(name.Name);
@@ -637,9 +637,9 @@ namespace Lormevik.BreezePanel.Excel2013.Objects
                         if (name.Name == rangeName)
                         {
                             string nameValue = name.Value;
-                            // The "=#REF!#REF!" value marks a name whose cells have been deleted;
+                            // A "#REF!" in the value marks a name whose cells have been deleted;
                             // reading RefersToRange on it would fail, so it is skipped.
-                            if (nameValue != "=#REF!#REF!")
+                            if (!nameValue.Contains("#REF!"))
                             {
                                 string rangeValue = name.RefersToRange.Cells.Address[true, true, XlReferenceStyle.xlA1, missing,
                                                                              missing];
@@ -695,7 +695,7 @@ namespace Lormevik.BreezePanel.Excel2013.Objects
                             if (name.Name == rangeName)
                             {
                                 string nameValue = name.Value;
-                                if (nameValue != "=#REF!#REF!")
+                                if (!nameValue.Contains("#REF!"))
                                 {
                                     string rangeValue = name.RefersToRange.Cells.Address[true, true, XlReferenceStyle.xlA1,
                                                                                  missing,

@@ -21,9 +21,9 @@ namespace Lormevik.BreezePanel.Excel2013.UtilExcel
         object schema = true;
         object UserInterface = true;
 
-        // Protection is applied only to workbooks that already have a password; others are left
+        // Protection is applied only to workbooks that are not protected yet; others are left
         // unchanged.
-        if ( document.HasPassword )
+        if ( !document.ProtectStructure )
         {
           // Protects structure and windows with the shared password. With UserInterface set,
           // macros can still change the workbook.
@@ -42,9 +42,9 @@ namespace Lormevik.BreezePanel.Excel2013.UtilExcel
     {
       try
       {
-        // Unprotects only password-bearing workbooks, always marking a save as required; errors
+        // Unprotects only protected workbooks, always marking a save as required; errors
         // are logged, not rethrown.
-        if ( Globals.ThisAddIn.Application.ActiveWorkbook.HasPassword )
+        if ( Globals.ThisAddIn.Application.ActiveWorkbook.ProtectStructure )
         {
           object Password = Passwords.DocumentProtectionPassword;
           Globals.ThisAddIn.Application.ActiveWorkbook.Unprotect( Password );
@@ -64,7 +64,7 @@ namespace Lormevik.BreezePanel.Excel2013.UtilExcel
     {
       try
       {
-        if ( Globals.ThisAddIn.Application.ActiveWorkbook.GetVstoObject().HasPassword )
+        if ( Globals.ThisAddIn.Application.ActiveWorkbook.GetVstoObject().ProtectStructure )
           return true;
       }
       catch ( System.Exception )
