@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Xunit;
 using static Lormevik.BreezePanel.Tests.HostSession;
 
@@ -68,7 +69,10 @@ namespace Lormevik.BreezePanel.Tests
                 "call OpenDocument file:///etc/passwd pdf", "answer ok");
             Assert.Contains("object Object 3 at 444,234 size 72x72 embedded, " + new FileInfo(merged).Length + " bytes", output);
             Assert.Contains("linked to /tmp/Breeze", output);
-            // Slide 1 is shown, so the merged slides go after it; Mono's ReleaseComObject stops the loop after the first.
+            Assert.True(File.Exists(Regex.Match(output, "linked to (\\S+)").Groups[1].Value));
+            // Slide 1 is shown, so the merged slides go after it; Mono's ReleaseComObject stops the loop after the first,
+            // and the merged presentation is closed all the same.
+            Assert.Contains("(1 open)", After(output, "doc"));
             Assert.Contains("slide 2\n  text Text at 10,20 size 300x50: Merged one\nslide 3\n  text Text at 10,20 size 300x50: End", output);
             Assert.Contains("message box \"\": An error occurred trying to open/extract. Message: The document address is not a web address.", output);
         }

@@ -104,6 +104,8 @@ namespace Lormevik.BreezePanel.Powerpoint2013
         public bool LoadDefaults()
         {
             this.buttonSignIn.Location = new Point(25, 235);
+            this.labelLoginError.Location = new Point(25, 279);
+            this.panel2.Height = 345;
             this.textBoxUsername.Visible = true;
             this.lblUserName.Visible = true;
             this.textBoxPassword.Visible = true;
@@ -744,9 +746,10 @@ namespace Lormevik.BreezePanel.Powerpoint2013
                     this.lblUserName.Visible = true;
                     this.textBoxPassword.Visible = true;
                     this.lblPassword.Visible = true;
-                    this.buttonSignIn.Location = new Point(25, 300);
-                    this.labelLoginError.Location = new Point(25, 355);
-                    this.panel2.Height = 410;
+                    // With one provider the combo is hidden and the single-provider layout stays.
+                    this.buttonSignIn.Location = new Point(25, this.comboBoxProviders.Items.Count > 1 ? 300 : 235);
+                    this.labelLoginError.Location = new Point(25, this.comboBoxProviders.Items.Count > 1 ? 355 : 279);
+                    this.panel2.Height = this.comboBoxProviders.Items.Count > 1 ? 410 : 345;
                 }
             }
         }

@@ -92,6 +92,7 @@ namespace Lormevik.BreezePanel.Powerpoint2013
 
         public void InsertMergedDocument(byte[] documentBytes, string fileType)
         {
+            PowerPoint.Presentation openedFile = null;
             try
             {
                 if (_fileMgr != null)
@@ -101,7 +102,6 @@ namespace Lormevik.BreezePanel.Powerpoint2013
 
                     int slideIndex = Globals.ThisAddIn.Application.ActiveWindow.Selection.SlideRange[1].SlideIndex;
 
-                    PowerPoint.Presentation openedFile;
                     PowerPoint.Presentation activePresentation = this.Application.ActivePresentation;
                     openedFile = Globals.ThisAddIn.Application.Presentations.Open(fileName, Microsoft.Office.Core.MsoTriState.msoFalse,
                         Microsoft.Office.Core.MsoTriState.msoFalse, Microsoft.Office.Core.MsoTriState.msoFalse);
@@ -122,6 +122,8 @@ namespace Lormevik.BreezePanel.Powerpoint2013
             catch (Exception) { }
             finally
             {
+                // A failed copy or paste leaves the hidden presentation open.
+                if (openedFile != null) openedFile.Close();
                 _fileMgr.Cleanup();
             }
         }
@@ -222,6 +224,8 @@ namespace Lormevik.BreezePanel.Powerpoint2013
                     System.IO.File.WriteAllBytes(fileName, documentBytes);                    
 
                     InsertDocumentShapeObject(fileName, linkToFile);
+                    // A linked shape reads this file, so no cleanup may delete it.
+                    if (linkToFile) _fileMgr.Files.Remove(fileName);
                 }
             }
             catch (Exception) { }

@@ -151,9 +151,11 @@ namespace Lormevik.BreezePanel.Powerpoint2007
         /// </summary>
         public bool LoadDefaults()
         {
-            // Moves the button back below the password box, undoing the collapsed position set by
-            // LoadDefaultServer or LoginFail.
+            // Moves the button and the error back below the password box and grows the panel again,
+            // undoing the collapsed layout set by LoadDefaultServer or LoginFail.
             this.buttonSignIn.Location = new System.Drawing.Point(25, 235);
+            labelLoginError.Location = new System.Drawing.Point(25, 279);
+            this.panel2.Height = 345;
             this.textBoxUsername.Visible = true;
             this.lblUserName.Visible = true;
             this.textBoxPassword.Visible = true;
@@ -896,14 +898,15 @@ namespace Lormevik.BreezePanel.Powerpoint2007
                 else
                 {
                     // Uses the same positions as the multi-provider layout in
-                    // ShowTrustedProviderControls: button at 300, error at 355, panel at 410.
+                    // ShowTrustedProviderControls (button at 300, error at 355, panel at 410), or
+                    // with one provider those of PositionControlsForFba.
                     this.textBoxUsername.Visible = true;
                     this.lblUserName.Visible = true;
                     this.textBoxPassword.Visible = true;
                     this.lblPassword.Visible = true;
-                    this.buttonSignIn.Location = new Point(25, 300);
-                    this.labelLoginError.Location = new Point(25, 355);
-                    this.panel2.Height = 410;
+                    this.buttonSignIn.Location = new Point(25, this.comboBoxProviders.Items.Count > 1 ? 300 : 235);
+                    this.labelLoginError.Location = new Point(25, this.comboBoxProviders.Items.Count > 1 ? 355 : 279);
+                    this.panel2.Height = this.comboBoxProviders.Items.Count > 1 ? 410 : 345;
                 }
             }
         }

@@ -35,8 +35,16 @@ namespace Lormevik.BreezePanel.Powerpoint2013.UtilPowerpoint
 
         public static bool IsTextSelected()
         {
-            string text = Globals.ThisAddIn.Application.ActiveWindow.Selection.TextRange.Text;
-            return (text != string.Empty);
+            // With no text selected (nothing, a slide or a whole shape) the text range cannot be read.
+            try
+            {
+                string text = Globals.ThisAddIn.Application.ActiveWindow.Selection.TextRange.Text;
+                return (text != string.Empty);
+            }
+            catch (Exception)
+            {
+                return false;
+            }
         }
     }
 }
