@@ -332,6 +332,8 @@ namespace Lormevik.BreezePanel.AddIn
 					contentRange.Copy();
 					Marshal.ReleaseComObject(contentRange);
 					Marshal.ReleaseComObject(document);
+					// Released: the finally must not release it again.
+					document = null;
 
 					// Paste the copied content at the current position.
 					this.Application.ActiveWindow.Selection.PasteSpecial(ref missingValue, ref link, ref placement,

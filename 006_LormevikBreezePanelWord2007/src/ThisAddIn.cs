@@ -428,6 +428,8 @@ namespace Lormevik.BreezePanel.Word2007
 					contentRange.Copy();
 					Marshal.ReleaseComObject(contentRange);
 					Marshal.ReleaseComObject(document);
+					// Released: the finally must not release it again.
+					document = null;
 
 					// Paste the copied content at the current position.
 					this.Application.ActiveWindow.Selection.PasteSpecial(ref missingValue, ref link, ref placement,

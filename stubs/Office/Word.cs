@@ -28,7 +28,7 @@ namespace Microsoft.Office.Interop.Word
     public enum WdSaveOptions { wdDoNotSaveChanges = 0, wdSaveChanges = -1, wdPromptToSaveChanges = -2 }
     public enum WdUnits { wdCharacter = 1, wdWord = 2, wdSentence = 3, wdParagraph = 4, wdLine = 5, wdStory = 6 }
     public enum WdMovementType { wdMove = 0, wdExtend = 1 }
-    public enum WdInformation { wdActiveEndAdjustedPageNumber = 1, wdActiveEndPageNumber = 3, wdFirstCharacterLineNumber = 10, wdWithInTable = 12 }
+    public enum WdInformation { wdActiveEndPageNumber = 3, wdFirstCharacterLineNumber = 10, wdWithInTable = 12 }
     public enum WdGoToItem { wdGoToPage = 1, wdGoToHeading = 11 }
     public enum WdGoToDirection { wdGoToAbsolute = 1, wdGoToNext = 2, wdGoToPrevious = 3, wdGoToLast = -1 }
     public enum WdEditorType { wdEditorEveryone = -1, wdEditorOwners = -4, wdEditorEditors = -5, wdEditorCurrent = -6 }

@@ -77,7 +77,7 @@ namespace Lormevik.BreezePanel.AddIn.Objects
                                                            Selection.Range.EnhMetaFileBits;
                         var pageSelected = Convert.ToInt32(
                             Globals.ThisAddIn.Application.ActiveDocument.ActiveWindow.Selection.Range.get_Information(
-                                WdInformation.wdActiveEndAdjustedPageNumber));
+                                WdInformation.wdActiveEndPageNumber));
 
                         // The canvas is the size of the page holding the selection's active end,
                         // converted from points to pixels and multiplied by 1.25. A 612 by 792
@@ -109,6 +109,7 @@ namespace Lormevik.BreezePanel.AddIn.Objects
                         imageStream.Dispose();
                         fullImage.Dispose();
                         newImage.Dispose();
+                        graphics.Dispose();
                         
                         GC.Collect();
                     }

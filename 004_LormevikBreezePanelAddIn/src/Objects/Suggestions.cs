@@ -94,8 +94,6 @@ namespace Lormevik.BreezePanel.AddIn.Objects
                     System.Runtime.InteropServices.Marshal.ReleaseComObject(selection);
                 }
 
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(activeDocument);
-
                 // A new ApplicationClass starts a separate Word instance, so the scratch document
                 // never opens among the user's windows.
                 app = new Microsoft.Office.Interop.Word.ApplicationClass();
@@ -143,6 +141,7 @@ namespace Lormevik.BreezePanel.AddIn.Objects
                 // With the unit and count missing, Move collapses the original selection, so the
                 // copied content no longer appears selected.
                 activeDocument.ActiveWindow.Selection.Move(ref unit, ref extend);
+                System.Runtime.InteropServices.Marshal.ReleaseComObject(activeDocument);
 
                 return retVal;
             }

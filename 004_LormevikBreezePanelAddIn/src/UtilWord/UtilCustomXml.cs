@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Lormevik.BreezePanel.AddIn.Objects;
 using Microsoft.Office.Interop.Word;
 using Office = Microsoft.Office.Core;
@@ -19,7 +20,7 @@ namespace Lormevik.BreezePanel.AddIn.UtilWord
         /// </summary>
         public static string GetProperties(Microsoft.Office.Interop.Word.Document document, string name)
         {
-            foreach (Office.CustomXMLPart part in document.CustomXMLParts)
+            foreach (Office.CustomXMLPart part in document.CustomXMLParts.Cast<Office.CustomXMLPart>().ToList())
             {
                 if (part.DocumentElement.BaseName == name)
                 {
@@ -57,7 +58,7 @@ namespace Lormevik.BreezePanel.AddIn.UtilWord
             try
             {
                 //delete old version
-                foreach (Office.CustomXMLPart part in document.CustomXMLParts)
+                foreach (Office.CustomXMLPart part in document.CustomXMLParts.Cast<Office.CustomXMLPart>().ToList())
                 {
                     if (part.DocumentElement.BaseName == name)
                     {

@@ -66,7 +66,7 @@ namespace Lormevik.BreezePanel.Word2007.Objects
             _selectionPreviewUrl = System.IO.Path.GetTempPath() + "suggestion_preview_" + System.DateTime.Now.ToString("yyMMddHHmmss") + ".png";
 
             byte[] image = (byte[]) Globals.ThisAddIn.Application.ActiveDocument.ActiveWindow.Selection.Range.EnhMetaFileBits;
-            int selectionPageNumber = Convert.ToInt32(Globals.ThisAddIn.Application.ActiveDocument.ActiveWindow.Selection.Range.get_Information(WdInformation.wdActiveEndAdjustedPageNumber));
+            int selectionPageNumber = Convert.ToInt32(Globals.ThisAddIn.Application.ActiveDocument.ActiveWindow.Selection.Range.get_Information(WdInformation.wdActiveEndPageNumber));
             object falseObj = false;
             object trueObj = true;
             // Bitmap size is the selection's page converted to pixels and scaled by 1.25; at 96
@@ -84,6 +84,7 @@ namespace Lormevik.BreezePanel.Word2007.Objects
               // its size.
               g.DrawImage(resourceImage, 50, 50, (int)(resourceImage.Width / 4.9), (int)(resourceImage.Height / 4.9));
               bmp.Save(_selectionPreviewUrl, ImageFormat.Png);
+              g.Dispose();
 
               Base64Preview = Convert.ToBase64String(File.ReadAllBytes(_selectionPreviewUrl));
             }

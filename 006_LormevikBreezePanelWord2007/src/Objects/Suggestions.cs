@@ -81,7 +81,6 @@ namespace Lormevik.BreezePanel.Word2007.Objects
 					Marshal.ReleaseComObject(selection);
 				}
 			    
-                Marshal.ReleaseComObject(activeDocument);
 				// Create another word instance to paste into.
 				objApp = new Microsoft.Office.Interop.Word.Application();
 				objApp.Visible = false; // <- this stops the new window
@@ -127,6 +126,7 @@ namespace Lormevik.BreezePanel.Word2007.Objects
 
 				// Put the cursor back.
 				UtilSelection.MoveForwardOne(activeDocument.ActiveWindow.Selection);
+				Marshal.ReleaseComObject(activeDocument);
 
 				return bytes;
 			}
@@ -136,10 +136,10 @@ namespace Lormevik.BreezePanel.Word2007.Objects
 			}
 			finally
 			{
-				// Release the objects.
-				objApp.Quit(ref saveoptions, ref missingValue, ref missingValue);
-				Marshal.ReleaseComObject(objDoc);
-				Marshal.ReleaseComObject(objApp);
+				// Release the objects, of those a failed copy got to.
+				if (objApp != null) objApp.Quit(ref saveoptions, ref missingValue, ref missingValue);
+				if (objDoc != null) Marshal.ReleaseComObject(objDoc);
+				if (objApp != null) Marshal.ReleaseComObject(objApp);
 				GC.Collect();
 			}
 		}

@@ -78,9 +78,8 @@ namespace Lormevik.BreezePanel.Word2007.UtilWord
 
         Editor everyoneEditor = GetSafeEditor(Globals.ThisAddIn.Application.ActiveWindow.Selection, emailAddress);
 
-        // everyoneEditor is not reassigned, so each pass reads NextRange from the same editor,
-        // selects it and adds Everyone; the loop ends once that range already has an Everyone
-        // editor.
+        // Each pass reads NextRange from everyoneEditor, selects it, adds Everyone and moves on to
+        // that range's editor; the loop ends once a range already has an Everyone editor.
         while (everyoneEditor != null)
         {
           Range nextRange = everyoneEditor.NextRange;
@@ -95,6 +94,7 @@ namespace Lormevik.BreezePanel.Word2007.UtilWord
           nextRange.Select();
 
           nextRange.Editors.Add(ref trackRevisionType);          
+          everyoneEditor = GetSafeEditor(nextRange, emailAddress);
         }
 
         orgSelection.Select();

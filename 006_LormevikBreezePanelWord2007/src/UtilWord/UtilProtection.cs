@@ -31,8 +31,8 @@ namespace Lormevik.BreezePanel.Word2007.UtilWord
         /// <param name="currentUserEmail"></param>
         public static void ProtectDocument(Document document, bool requireSave, string currentUserEmail)
         {
-            // The saved selection and the whole-document range come from the active document's
-            // window, while Protect and Save act on the document passed in.
+            // The saved selection comes from the active document's window, while the whole-document
+            // range, Protect and Save are those of the document passed in.
             var initialRange = Globals.ThisAddIn.Application.ActiveDocument.ActiveWindow.Selection.Range;
 
             try
@@ -49,7 +49,7 @@ namespace Lormevik.BreezePanel.Word2007.UtilWord
                 // A document that is already protected is left unchanged and is not saved.
                 if (document.ProtectionType == WdProtectionType.wdNoProtection)
                 {
-                    Range range = Globals.ThisAddIn.Application.ActiveDocument.Range(ref missing, ref missing);
+                    Range range = document.Range(ref missing, ref missing);
                     range.Select();
                     range.Editors.Add(ref currentPerson);
 

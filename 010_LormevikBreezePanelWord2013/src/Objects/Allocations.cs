@@ -80,7 +80,7 @@ namespace Lormevik.BreezePanel.Word2013.Objects
             {
                 // Covers controls inside the selection, whereas ParentContentControl only covers
                 // the one enclosing it.
-                if (selection.Range.ContentControls.Cast<ContentControl>().Any(contentControl1 => contentControl1.Tag.Contains("Allocation")))
+                if (selection.Range.ContentControls.Cast<ContentControl>().Any(contentControl1 => contentControl1.Tag != null && contentControl1.Tag.Contains("Allocation")))
                 {
                     return "You are not allowed to allocate over an existing allocation";
                 }
@@ -289,7 +289,7 @@ namespace Lormevik.BreezePanel.Word2013.Objects
                     }
                     catch (Exception ex)
                     {
-                        cc.Delete(cc.Range.Text == newEmail + " please enter your answer here");
+                        newContentControl.Delete(newContentControl.Range.Text == newEmail + " please enter your answer here");
 
                         throw new Exception(string.Format("Cannot create allocation for team member '{0}'. {1}", object_type, ex.Message));
                     }

@@ -99,6 +99,7 @@ namespace Lormevik.BreezePanel.Word2013.Objects
                                     g.DrawImage(i, 50, 50, i.Width / 5, i.Height / 5);
 
                                     bitmap.Save(_selectionPreviewUrl, ImageFormat.Png);
+                                    g.Dispose();
 
                                     Base64Preview = Convert.ToBase64String(File.ReadAllBytes(_selectionPreviewUrl));
                                 }

@@ -88,10 +88,6 @@ namespace Lormevik.BreezePanel.Word2013.Objects
                     Marshal.ReleaseComObject(selectionToCopy);
                 }
                 
-                // The caller's document object is released here even though it is read again after
-                // the paste.
-                Marshal.ReleaseComObject(activeDocument);
-                
                 wordApp = new Microsoft.Office.Interop.Word.Application { Visible = false };
 
                 selctedDoccument = wordApp.Documents.Add(ref miss_object, ref miss_object, ref miss_object, ref readOnly);
@@ -121,6 +117,8 @@ namespace Lormevik.BreezePanel.Word2013.Objects
 
                 //Move cursor after pasted element
                 activeDocument.ActiveWindow.Selection.Move(Missing.Value, Missing.Value);
+                // The caller's document object is released once it is read no more.
+                Marshal.ReleaseComObject(activeDocument);
                 
                 return byteContent;
             }

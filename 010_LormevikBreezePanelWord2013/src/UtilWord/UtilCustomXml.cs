@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Microsoft.Office.Core;
 using Microsoft.Office.Interop.Word;
 using Lormevik.BreezePanel.Shared;
@@ -14,7 +15,7 @@ namespace Lormevik.BreezePanel.Word2013.UtilWord
         /// </summary>
         public static string GetProperties(Document document, string name)
         {
-            foreach (CustomXMLPart xmlPart in document.CustomXMLParts)
+            foreach (CustomXMLPart xmlPart in document.CustomXMLParts.Cast<CustomXMLPart>().ToList())
             {
                 if (xmlPart.DocumentElement.BaseName == name)
                 {
@@ -49,7 +50,7 @@ namespace Lormevik.BreezePanel.Word2013.UtilWord
         {
             try
             {
-                foreach (CustomXMLPart xmlPart in document.CustomXMLParts)
+                foreach (CustomXMLPart xmlPart in document.CustomXMLParts.Cast<CustomXMLPart>().ToList())
                 {
                     if (xmlPart.DocumentElement.BaseName == name)
                     {

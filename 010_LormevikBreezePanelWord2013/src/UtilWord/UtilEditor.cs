@@ -99,8 +99,9 @@ namespace Lormevik.BreezePanel.Word2013.UtilWord
                 if (editor != null)
                 {
                     // Each pass takes the editor's NextRange. A range not yet open to everyone is
-                    // selected and gets the everyone editor. The first range already open to
-                    // everyone ends the loop and restores the original selection.
+                    // selected, gets the everyone editor and its own editor takes the next pass.
+                    // The first range already open to everyone ends the loop and restores the
+                    // original selection.
                     while (true)
                     {
                         //selecting the editor range
@@ -114,6 +115,7 @@ namespace Lormevik.BreezePanel.Word2013.UtilWord
 
                             object nextEditor = everyone;
                             editorRange.Editors.Add(ref nextEditor);
+                            editor = UtilEditor.GetSafeEditor(editorRange, emailAddress);
                         }
                         else
                         {

@@ -38,7 +38,7 @@ namespace Lormevik.BreezePanel.Word2013.UtilWord
                 {                    
                     // With both bounds missing the range spans the whole document, so the current
                     // user may edit everything while others can only read.
-                    Range nullRange = Globals.ThisAddIn.Application.ActiveDocument.Range(ref missing, ref missing);
+                    Range nullRange = document.Range(ref missing, ref missing);
                     nullRange.Select();
                     // The editor must be added before Protect, because the range cannot be changed
                     // once read-only protection is on.
