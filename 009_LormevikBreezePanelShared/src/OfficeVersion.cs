@@ -71,7 +71,11 @@ namespace Lormevik.BreezePanel.Shared
 
 			}
 			// Reached even when the current-user lookup succeeded, so the opened current-user
-			// subkey is never closed here; only the key held after this point is closed below.
+			// subkey is closed before the machine hive is taken.
+			if (HKSoftware != null)
+			{
+				HKSoftware.Close();
+			}
 			HKSoftware = Registry.LocalMachine;
 			if (string.IsNullOrEmpty(strPath))
 			{
