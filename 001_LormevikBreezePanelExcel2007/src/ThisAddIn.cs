@@ -329,7 +329,6 @@ namespace Lormevik.BreezePanel.Excel2007
             catch (Exception)
             {
                 // A failed step leaves the hidden Word running with the document open.
-                object missing = System.Reflection.Missing.Value;
                 if (wordApp != null) wordApp.Quit(ref missing, ref missing, ref missing);
             }
             finally
@@ -401,7 +400,6 @@ namespace Lormevik.BreezePanel.Excel2007
             catch (Exception)
             {
                 // A failed step leaves the hidden Word running with the document open.
-                object missing = System.Reflection.Missing.Value;
                 if (wordApp != null) wordApp.Quit(ref missing, ref missing, ref missing);
             }
             finally

@@ -328,7 +328,6 @@ namespace Lormevik.BreezePanel.Excel2010
             catch (Exception)
             {
                 // A failed step leaves the hidden Word running with the document open.
-                object missing = System.Reflection.Missing.Value;
                 if (wordApp != null) wordApp.Quit(ref missing, ref missing, ref missing);
             }
             finally
@@ -400,7 +399,6 @@ namespace Lormevik.BreezePanel.Excel2010
             catch (Exception)
             {
                 // A failed step leaves the hidden Word running with the document open.
-                object missing = System.Reflection.Missing.Value;
                 if (wordApp != null) wordApp.Quit(ref missing, ref missing, ref missing);
             }
             finally

@@ -276,7 +276,6 @@ namespace Lormevik.BreezePanel.Excel2013
             catch (Exception)
             {
                 // A failed step leaves the hidden Word running with the document open.
-                object missing = System.Reflection.Missing.Value;
                 if (wordApp != null) wordApp.Quit(ref missing, ref missing, ref missing);
             }
             finally
@@ -348,7 +347,6 @@ namespace Lormevik.BreezePanel.Excel2013
             catch (Exception)
             {
                 // A failed step leaves the hidden Word running with the document open.
-                object missing = System.Reflection.Missing.Value;
                 if (wordApp != null) wordApp.Quit(ref missing, ref missing, ref missing);
             }
             finally
