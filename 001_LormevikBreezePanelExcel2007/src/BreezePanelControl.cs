@@ -24,7 +24,7 @@ namespace Lormevik.BreezePanel.Excel2007
             InitializeComponent();
 
             this.loginControl.Login += this.loginControl_Login;
-            this.webControl.LoginSuccess += this.loginControl_LoginSuccess;
+            this.webControl.LoginSuccess += this.webControl_LoginSuccess;
             this.webControl.LoginFailed += this.webControl_LoginFailed;
             this.webControl.DisplayTrustedProviders += webControl_DisplayTrustedProviders;
 
@@ -114,7 +114,7 @@ namespace Lormevik.BreezePanel.Excel2007
             }
         }
 
-        void loginControl_LoginSuccess(string isNtlm)
+        void webControl_LoginSuccess(string isNtlm)
         {
             AuthenticationSettings.Default.BreezeAuthIsNtlm = isNtlm.ToLower();
 

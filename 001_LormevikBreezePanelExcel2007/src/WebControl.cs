@@ -55,7 +55,7 @@ namespace Lormevik.BreezePanel.Excel2007
                 string _relyingParty = HttpUtility.UrlEncode(EncryptionManager.EncryptSHA512(relyingParty));
 
                 // Organizes all the key strings of the form into one string, posted so the credentials stay out of the URL
-                var strKeyQS = "Server" + "=" + _serverUrl + "&" +
+                var formData = "Server" + "=" + _serverUrl + "&" +
                                "Username" + "=" + _username + "&" +
                                "Password" + "=" + _passwordSecure + "&" +
                                "Version" + "=" + _addInVersion + "&" +
@@ -65,7 +65,7 @@ namespace Lormevik.BreezePanel.Excel2007
                 
                 if (string.IsNullOrEmpty(trustedProviderName) || trustedProviderName.ToLower() == "forms")
                 {
-                    this.BetterWebBrowserControl.Navigate(LoginUrl, null, System.Text.Encoding.UTF8.GetBytes(strKeyQS), "Content-Type: application/x-www-form-urlencoded\r\n");
+                    this.BetterWebBrowserControl.Navigate(LoginUrl, null, System.Text.Encoding.UTF8.GetBytes(formData), "Content-Type: application/x-www-form-urlencoded\r\n");
                 }
                 else
                 {
@@ -134,9 +134,9 @@ namespace Lormevik.BreezePanel.Excel2007
                 this.BetterWebBrowserControl.DocumentCompleted += this.BetterWebBrowserControl_DocumentCompleted;
                 this.BetterWebBrowserControl.ObjectForScripting = this;
             }
-            catch (Exception exx)
+            catch (Exception ex)
             {
-                MessageBox.Show(exx.Message, "Breeze Panel");
+                MessageBox.Show(ex.Message, "Breeze Panel");
             }
         }
 
@@ -251,13 +251,13 @@ namespace Lormevik.BreezePanel.Excel2007
 
         public string GetPanelDocumentUrl()
         {
-            object result1 = this.BetterWebBrowserControl.Document.InvokeScript("GetDocumentUrl");
-            if (result1 == null)
+            object result = this.BetterWebBrowserControl.Document.InvokeScript("GetDocumentUrl");
+            if (result == null)
             {
                 return string.Empty;
             }
 
-            return result1.ToString();
+            return result.ToString();
         }
 
         public void DocumentSave()
@@ -317,13 +317,13 @@ namespace Lormevik.BreezePanel.Excel2007
 
         public string GetUnsavedAllocationControlIds()
         {
-            object result1 = this.BetterWebBrowserControl.Document.InvokeScript("GetUnsavedAllocationControlIds");
-            if (result1 == null)
+            object result = this.BetterWebBrowserControl.Document.InvokeScript("GetUnsavedAllocationControlIds");
+            if (result == null)
             {
                 return string.Empty;
             }
 
-            return result1.ToString();
+            return result.ToString();
         }
 
         public bool IsDocumentProtected()

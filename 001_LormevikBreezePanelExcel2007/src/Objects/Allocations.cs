@@ -282,7 +282,7 @@ namespace Lormevik.BreezePanel.Excel2007.Objects
         {
             try
             {
-                var para1 = System.Type.Missing;
+                var missing = System.Type.Missing;
                 var workbook = Globals.ThisAddIn.Application.ActiveWorkbook;
 
                 var xlNameCount = workbook.Names.Count;
@@ -299,7 +299,7 @@ namespace Lormevik.BreezePanel.Excel2007.Objects
                             if (!xlValue.Contains("#REF!"))
                             {
                                 // get the address of the range
-                                var xlAddress = name.RefersToRange.Cells.get_Address(true, true, XlReferenceStyle.xlA1, para1, para1);
+                                var xlAddress = name.RefersToRange.Cells.get_Address(true, true, XlReferenceStyle.xlA1, missing, missing);
                                 var xlSheetName = name.RefersToRange.Cells.Worksheet.Name;
 
                                 // iterate through all the worksheets in the selected work book
@@ -308,15 +308,15 @@ namespace Lormevik.BreezePanel.Excel2007.Objects
                                     // find the sheet where the name range address points to
                                     if (worksheet.Name == xlSheetName)
                                     {                                        
-                                        var name2 = BreezeUtil.FormatWorksheetName(xlSheetName);
+                                        var formattedSheetName = BreezeUtil.FormatWorksheetName(xlSheetName);
 
 
                                         try
                                         {
-                                            var range = (Microsoft.Office.Interop.Excel.Range)worksheet.get_Range(xlAddress, para1);
+                                            var range = worksheet.get_Range(xlAddress, missing);
                                             if (!ReferenceEquals(range, null))
                                             {
-                                                return string.Format("{0}{1}{2}", name2, "!", xlAddress);
+                                                return string.Format("{0}{1}{2}", formattedSheetName, "!", xlAddress);
                                             }
                                         }
                                         catch (COMException) { }
@@ -506,7 +506,7 @@ namespace Lormevik.BreezePanel.Excel2007.Objects
                         // tried.
                         try
                         {
-                            var xlRange = (Microsoft.Office.Interop.Excel.Range)ws.get_Range(rangeAddress, missing);
+                            var xlRange = ws.get_Range(rangeAddress, missing);
                             if (!ReferenceEquals(xlRange, null))
                             {
                                 // Activation lets a caller select the returned range right away.
@@ -595,7 +595,7 @@ namespace Lormevik.BreezePanel.Excel2007.Objects
         {
             try
             {
-                var para1 = System.Type.Missing;
+                var missing = System.Type.Missing;
                 var workbook = Globals.ThisAddIn.Application.ActiveWorkbook;
 
                 var xlNameCount = workbook.Names.Count;
@@ -609,7 +609,7 @@ namespace Lormevik.BreezePanel.Excel2007.Objects
                             if (!xlValue.Contains("#REF!"))
                             {
                                 // get the address of the range
-                                var xlAddress = name.RefersToRange.Cells.get_Address(true, true, XlReferenceStyle.xlA1, para1, para1);
+                                var xlAddress = name.RefersToRange.Cells.get_Address(true, true, XlReferenceStyle.xlA1, missing, missing);
                                 var xlSheetName = name.RefersToRange.Cells.Worksheet.Name;
 
                                 // iterate through all the worksheets in the selected work book
@@ -622,7 +622,7 @@ namespace Lormevik.BreezePanel.Excel2007.Objects
                                         // carries on with the remaining sheets and names.
                                         try
                                         {
-                                            var range = (Microsoft.Office.Interop.Excel.Range)worksheet.get_Range(xlAddress, para1);
+                                            var range = worksheet.get_Range(xlAddress, missing);
                                             if (!ReferenceEquals(range, null))
                                             {
                                                 return range;
@@ -652,7 +652,7 @@ namespace Lormevik.BreezePanel.Excel2007.Objects
         {
             try
             {
-                var para1 = System.Type.Missing;
+                var missing = System.Type.Missing;
                 
                 foreach (Workbook workBook in Globals.ThisAddIn.Application.Workbooks)
                 {
@@ -666,7 +666,7 @@ namespace Lormevik.BreezePanel.Excel2007.Objects
                                 if (!xlValue.Contains("#REF!"))
                                 {
                                     // get the address of the range
-                                    var xlAddress = name.RefersToRange.Cells.get_Address(true, true, XlReferenceStyle.xlA1, para1, para1);
+                                    var xlAddress = name.RefersToRange.Cells.get_Address(true, true, XlReferenceStyle.xlA1, missing, missing);
                                     var xlSheetName = name.RefersToRange.Cells.Worksheet.Name;
 
                                     // iterate through all the worksheets in the selected work book
@@ -677,7 +677,7 @@ namespace Lormevik.BreezePanel.Excel2007.Objects
                                         {
                                             try
                                             {
-                                                var range = (Microsoft.Office.Interop.Excel.Range)worksheet.get_Range(xlAddress, para1);
+                                                var range = worksheet.get_Range(xlAddress, missing);
                                                 if (!ReferenceEquals(range, null))
                                                 {
                                                     return range;
