@@ -45,8 +45,6 @@ namespace Lormevik.BreezePanel.Powerpoint2013
         {
             try
             {
-                char[] separator;
-                string[] strArray;
                 string requestUrl = serverUrl + "/_layouts/Lormevik.BreezePanel/Login.aspx";
 
                 #region Encrypt the input parameters
@@ -59,7 +57,7 @@ namespace Lormevik.BreezePanel.Powerpoint2013
                 string encryptedRelyingParty = HttpUtility.UrlEncode(EncryptionManager.EncryptSHA512(relyingParty));
                 #endregion
 
-                string query = "Server" + "=" + encryptedServerUrl + "&" +
+                string formData = "Server" + "=" + encryptedServerUrl + "&" +
                                 "Username" + "=" + encryptedUsername + "&" +
                                  "Password" + "=" + encryptedPassword + "&" +
                                  "Version" + "=" + encryptedVersion + "&" +
@@ -69,7 +67,7 @@ namespace Lormevik.BreezePanel.Powerpoint2013
 
                 if (string.IsNullOrEmpty(trustedProviderName) || (trustedProviderName.ToLower() == "forms"))
                 {
-                    this.BetterWebBrowserControl.Navigate(requestUrl, null, System.Text.Encoding.UTF8.GetBytes(query), "Content-Type: application/x-www-form-urlencoded\r\n");
+                    this.BetterWebBrowserControl.Navigate(requestUrl, null, System.Text.Encoding.UTF8.GetBytes(formData), "Content-Type: application/x-www-form-urlencoded\r\n");
                 }
                 else
                 {
@@ -83,26 +81,23 @@ namespace Lormevik.BreezePanel.Powerpoint2013
                     else
                     {
                         string cookieValue = this.BetterWebBrowserControl.Document.Cookie;
-                        separator = new char[] { ';' };
-                        strArray = cookieValue.Split(separator);
+                        string[] cookies = cookieValue.Split(';');
 
-                        string item = strArray.FirstOrDefault(x => x.Contains("FedAuth"));
+                        string item = cookies.FirstOrDefault(x => x.Contains("FedAuth"));
                         if (item == null)
                         {
                             url = string.Format("{0}/_trust/default.aspx?trust={1}&ReturnUrl=/_layouts/Authenticate.aspx?source={2}", serverUrl, trustedProviderName, serverUrl + "/_layouts/Lormevik.BreezePanel/Home.aspx?firstLanding=yes");
                         }
                         else
                         {
-                            string breezeCookieItem = strArray.FirstOrDefault(x => x.Contains("BreezeUserEmail"));
+                            string breezeCookieItem = cookies.FirstOrDefault(x => x.Contains("BreezeUserEmail"));
                             string breezeUserEmail = string.Empty;
 
                             if (!string.IsNullOrEmpty(breezeCookieItem))
                             {
-                                separator = new char[] { '=' };
-                                if (breezeCookieItem.Split(separator).Count() == 2)
+                                if (breezeCookieItem.Split('=').Count() == 2)
                                 {
-                                    separator = new char[] { '=' };
-                                    breezeUserEmail = breezeCookieItem.Split(separator)[1];
+                                    breezeUserEmail = breezeCookieItem.Split('=')[1];
                                 }
                             }
 
@@ -131,9 +126,6 @@ namespace Lormevik.BreezePanel.Powerpoint2013
 
         private void BetterWebBrowserControl_Navigated(object sender, WebBrowserNavigatedEventArgs e)
         {
-            char[] separator;
-            string[] strArray;
-
             if (BetterWebBrowserControl.Document.Url.ToString().ToLower().Contains("/pages/welcome.aspx"))
             {
                 this.BetterWebBrowserControl.Navigate(string.Format(this.BetterWebBrowserControl.Document.Url.Scheme + "://" + this.BetterWebBrowserControl.Document.Url.Authority + "/_layouts/Lormevik.BreezePanel/Home.aspx?firstLanding=yes"));
@@ -141,19 +133,16 @@ namespace Lormevik.BreezePanel.Powerpoint2013
             else if (BetterWebBrowserControl.Document.Url.ToString().ToLower().Contains("_trust/login.aspx"))
             {
                 string cookieValue = this.BetterWebBrowserControl.Document.Cookie ?? string.Empty;
-                separator = new char[] { ';' };
-                strArray = cookieValue.Split(separator);
+                string[] cookies = cookieValue.Split(';');
 
-                string breezeCookies = strArray.FirstOrDefault(x => x.Contains("BreezeServerUrl"));
+                string breezeCookies = cookies.FirstOrDefault(x => x.Contains("BreezeServerUrl"));
                 string breezeUrl = string.Empty;
 
                 if (!string.IsNullOrEmpty(breezeCookies))
                 {
-                    separator = new char[] { '=' };
-                    if (breezeCookies.Split(separator).Count() == 2)
+                    if (breezeCookies.Split('=').Count() == 2)
                     {
-                        separator = new char[] { '=' };
-                        breezeUrl = breezeCookies.Split(separator)[1];
+                        breezeUrl = breezeCookies.Split('=')[1];
                     }
                 }
 
@@ -248,8 +237,8 @@ namespace Lormevik.BreezePanel.Powerpoint2013
 
         public void DocumentChange(string url)
         {
-            object[] objArray = new object[] { url };
-            this.BetterWebBrowserControl.Document.InvokeScript("DocumentChange", objArray);
+            object[] args = new object[] { url };
+            this.BetterWebBrowserControl.Document.InvokeScript("DocumentChange", args);
         }
 
         public bool IsCurrentSelectionProtected(string currentUserEmail)

@@ -13,27 +13,25 @@ namespace Lormevik.BreezePanel.Powerpoint2013.Objects
             this.Files = new List<string>();
         }
 
-        // Fields
         public List<string> Files { get; private set; }
 
-        // Methods
         public string GetFileName(string fileType)
         {
-            string str;
+            string fileName;
             if (!string.IsNullOrEmpty(fileType))
             {
                 if (fileType.IndexOfAny(Path.GetInvalidFileNameChars()) >= 0)
                 {
                     throw new ArgumentException("Invalid file type.", "fileType");
                 }
-                str = string.Format(Path.GetTempPath() + "Breeze{0}." + fileType, Guid.NewGuid());
+                fileName = string.Format(Path.GetTempPath() + "Breeze{0}." + fileType, Guid.NewGuid());
             }
             else
             {
-                str = string.Format(Path.GetTempPath() + "Breeze{0}.pptx", Guid.NewGuid());
+                fileName = string.Format(Path.GetTempPath() + "Breeze{0}.pptx", Guid.NewGuid());
             }
-            this.Files.Add(str);
-            return str;
+            this.Files.Add(fileName);
+            return fileName;
         }
 
         public void Cleanup()

@@ -50,8 +50,8 @@ namespace Lormevik.BreezePanel.Powerpoint2013.Properties
         {
             get
             {
-                object obj2 = ResourceManager.GetObject("Background", resourceCulture);
-                return (System.Drawing.Bitmap) obj2;
+                object obj = ResourceManager.GetObject("Background", resourceCulture);
+                return (System.Drawing.Bitmap) obj;
             }
         }
 
@@ -59,8 +59,8 @@ namespace Lormevik.BreezePanel.Powerpoint2013.Properties
         {
             get
             {
-                object obj2 = ResourceManager.GetObject("Background_Updated", resourceCulture);
-                return (System.Drawing.Bitmap) obj2;
+                object obj = ResourceManager.GetObject("Background_Updated", resourceCulture);
+                return (System.Drawing.Bitmap) obj;
             }
         }
 
@@ -68,8 +68,8 @@ namespace Lormevik.BreezePanel.Powerpoint2013.Properties
         {
             get
             {
-                object obj2 = ResourceManager.GetObject("BackgroundNoValidation", resourceCulture);
-                return (System.Drawing.Bitmap) obj2;
+                object obj = ResourceManager.GetObject("BackgroundNoValidation", resourceCulture);
+                return (System.Drawing.Bitmap) obj;
             }
         }
 
@@ -77,8 +77,8 @@ namespace Lormevik.BreezePanel.Powerpoint2013.Properties
         {
             get
             {
-                object obj2 = ResourceManager.GetObject("loader", resourceCulture);
-                return (System.Drawing.Bitmap) obj2;
+                object obj = ResourceManager.GetObject("loader", resourceCulture);
+                return (System.Drawing.Bitmap) obj;
             }
         }
 
@@ -86,8 +86,8 @@ namespace Lormevik.BreezePanel.Powerpoint2013.Properties
         {
             get
             {
-                object obj2 = ResourceManager.GetObject("QPB_Icon_64x64px", resourceCulture);
-                return (System.Drawing.Bitmap) obj2;
+                object obj = ResourceManager.GetObject("QPB_Icon_64x64px", resourceCulture);
+                return (System.Drawing.Bitmap) obj;
             }
         }
 
@@ -95,8 +95,8 @@ namespace Lormevik.BreezePanel.Powerpoint2013.Properties
         {
             get
             {
-                object obj2 = ResourceManager.GetObject("QPB_Icon_64x64px_B", resourceCulture);
-                return (System.Drawing.Bitmap) obj2;
+                object obj = ResourceManager.GetObject("QPB_Icon_64x64px_B", resourceCulture);
+                return (System.Drawing.Bitmap) obj;
             }
         }
 
@@ -104,8 +104,8 @@ namespace Lormevik.BreezePanel.Powerpoint2013.Properties
         {
             get
             {
-                object obj2 = ResourceManager.GetObject("SignIn", resourceCulture);
-                return (System.Drawing.Bitmap) obj2;
+                object obj = ResourceManager.GetObject("SignIn", resourceCulture);
+                return (System.Drawing.Bitmap) obj;
             }
         }
     }

@@ -10,7 +10,6 @@ namespace Lormevik.BreezePanel.Powerpoint2013.UtilPowerpoint
 {
     public static class UtilDocument
     {
-        // Methods
         public static string GetActiveDocumentUrl()
         {
             string url = string.Empty;

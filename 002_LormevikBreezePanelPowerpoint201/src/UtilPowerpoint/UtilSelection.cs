@@ -6,7 +6,6 @@ namespace Lormevik.BreezePanel.Powerpoint2013.UtilPowerpoint
 {
     public static class UtilSelection
     {
-        // Methods
         public static string GetTextSelection()
         {
             string text = string.Empty;
@@ -26,8 +25,8 @@ namespace Lormevik.BreezePanel.Powerpoint2013.UtilPowerpoint
                 }
                 if (text.Contains("\r"))
                 {
-                    int num2 = text.IndexOf("\r", StringComparison.CurrentCulture);
-                    text = text.Substring(0, num2);
+                    int index = text.IndexOf("\r", StringComparison.CurrentCulture);
+                    text = text.Substring(0, index);
                 }
             }
             return text;
