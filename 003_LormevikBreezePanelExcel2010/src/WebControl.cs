@@ -97,12 +97,12 @@ namespace Lormevik.BreezePanel.Excel2010
                 string stsUrl = HttpUtility.UrlEncode(EncryptionManager.EncryptSHA512(serviceTokenUrl));
                 string rp = HttpUtility.UrlEncode(EncryptionManager.EncryptSHA512(relyingParty));
 
-                string querystring = "Server" + "=" + server + "&" + "Username" + "=" + encryptedUsername + "&" + "Password" + "=" + encryptedPassword + "&" + "Version" + "=" + version + "&" + "ProviderName" + "=" + providerName + "&" + "ServiceTokenUrl" + "=" + stsUrl + "&" + "RelyingParty" + "=" + rp;
+                string formData = "Server" + "=" + server + "&" + "Username" + "=" + encryptedUsername + "&" + "Password" + "=" + encryptedPassword + "&" + "Version" + "=" + version + "&" + "ProviderName" + "=" + providerName + "&" + "ServiceTokenUrl" + "=" + stsUrl + "&" + "RelyingParty" + "=" + rp;
 
                 if (string.IsNullOrEmpty(trustedProviderName) || trustedProviderName.ToLower() == "forms")
                 {
                     ///// User has successfully logged in with FBA.
-                    this.BetterWebBrowserControl.Navigate(loginUrl, null, System.Text.Encoding.UTF8.GetBytes(querystring), "Content-Type: application/x-www-form-urlencoded\r\n");
+                    this.BetterWebBrowserControl.Navigate(loginUrl, null, System.Text.Encoding.UTF8.GetBytes(formData), "Content-Type: application/x-www-form-urlencoded\r\n");
                 }
                 else
                 {

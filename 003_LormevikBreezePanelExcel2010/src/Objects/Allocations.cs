@@ -290,14 +290,14 @@ namespace Lormevik.BreezePanel.Excel2010.Objects
                                 {
                                     if (sh.Name == wsname)
                                     {
-                                        string wokshetName = BreezeUtil.FormatWorksheetName(wsname);
+                                        string formattedSheetName = BreezeUtil.FormatWorksheetName(wsname);
                                         try
                                         {
                                             //fore some reason excel returns duplicate names for ranges.
                                             //So if we get the range by the excel address, we would get the selected range but with the wrong name.
                                             Range range = sh.get_Range(address);
                                             if (!ReferenceEquals(range, null))
-                                                return (String.Format("{0}{1}{2}", wokshetName, "!", range.get_Address(Missing.Value,
+                                                return (String.Format("{0}{1}{2}", formattedSheetName, "!", range.get_Address(Missing.Value,
                                                     Missing.Value, XlReferenceStyle.xlA1, Missing.Value, Missing.Value)));
                                         }
                                         catch (COMException)
@@ -357,8 +357,8 @@ namespace Lormevik.BreezePanel.Excel2010.Objects
                     if (rangeSelected.Cells.Count > limitRange && limitRange > 0)
                         return "LimitExceeds";
 
-                    string wokshetName = BreezeUtil.FormatWorksheetName(activeWorkSheet.Name);
-                    return (String.Format("{0}{1}{2}", wokshetName, "!", rangeSelected.get_Address(Missing.Value,
+                    string formattedSheetName = BreezeUtil.FormatWorksheetName(activeWorkSheet.Name);
+                    return (String.Format("{0}{1}{2}", formattedSheetName, "!", rangeSelected.get_Address(Missing.Value,
                         Missing.Value, XlReferenceStyle.xlA1, Missing.Value, Missing.Value)));
                 }
                 else
