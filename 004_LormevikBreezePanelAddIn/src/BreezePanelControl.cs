@@ -39,7 +39,7 @@ namespace Lormevik.BreezePanel.AddIn
             // Handlers are attached before any automatic login below, so its outcome is handled.
             loginControl.Login += loginControl_Login;
 
-            webControl.LoginSuccess += loginControl_LoginSuccess;
+            webControl.LoginSuccess += webControl_LoginSuccess;
             webControl.LoginFailed += webControl_LoginFailed;
             webControl.DisplayTrustedProviders += webControl_DisplayTrustedProviders;
 
@@ -155,7 +155,7 @@ namespace Lormevik.BreezePanel.AddIn
         /// The value is stored lowercased so the constructor's "false" check matches on the next
         /// start. Forms settings are saved only for forms login.
         /// </summary>
-        private void loginControl_LoginSuccess(string isNtlm)
+        private void webControl_LoginSuccess(string isNtlm)
         {
             Powerpoint2007.AuthenticationSettings.Default.BreezeAuthIsNtlm = isNtlm.ToLower();
 

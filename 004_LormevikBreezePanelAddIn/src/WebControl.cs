@@ -89,7 +89,7 @@ namespace Lormevik.BreezePanel.AddIn
                 string encryptedServiceTokenUrl = HttpUtility.UrlEncode(Lormevik.Breeze.Encrypt.EncryptionManager.EncryptSHA512(serviceTokenUrl));
                 string encryptedRelyingParty = HttpUtility.UrlEncode(Lormevik.Breeze.Encrypt.EncryptionManager.EncryptSHA512(relyingParty));
 
-                string qsParams = "" +
+                string formData = "" +
                   "Server=" + encryptedServerUrl + "&" +
                   "Username=" + encryptedUsername + "&" +
                   "Password=" + encrtyptedPassword + "&" +
@@ -100,7 +100,7 @@ namespace Lormevik.BreezePanel.AddIn
 
                 if (string.IsNullOrEmpty(trustedProviderName) || trustedProviderName.ToLower() == "forms")
                 {
-                    BetterWebBrowserControl.Navigate(url, null, System.Text.Encoding.UTF8.GetBytes(qsParams), "Content-Type: application/x-www-form-urlencoded\r\n");
+                    BetterWebBrowserControl.Navigate(url, null, System.Text.Encoding.UTF8.GetBytes(formData), "Content-Type: application/x-www-form-urlencoded\r\n");
                 }
                 else
                 {
@@ -371,7 +371,7 @@ namespace Lormevik.BreezePanel.AddIn
         /// <param name="timeToDecrease">The amount of time to remove from the heartbeat timer</param>
         public void UpdateTimer(string eventType, int timeToDecrease)
         {
-            object[] args = { (string)eventType, (int)timeToDecrease };
+            object[] args = { eventType, timeToDecrease };
 
             BetterWebBrowserControl.Document.InvokeScript("UpdateTimer", args);
         }
@@ -671,7 +671,7 @@ namespace Lormevik.BreezePanel.AddIn
                     {
 
                         // Searches the the text between the the start of the range and the allocation for the last bold text which suggests a potential heading
-                        bool search1 = false;
+                        bool boldTextFound = false;
                         rangeSelection = tempSelection;
                         bool newLine = false;
                         int priorStart = tempSelection.Start;
@@ -695,13 +695,13 @@ namespace Lormevik.BreezePanel.AddIn
                             Object findMatchSoungLike = System.Reflection.Missing.Value;
                             Object findMatchAllWordForms = System.Reflection.Missing.Value;
                             /* Searches the range for the FIRST instance of bold highlighted text */
-                            search1 = rangeSelection.Find.Execute(ref findFind, ref findMatchCase, ref findMatchWholeWord, ref findMatchWildcards, ref findMatchSoungLike, ref findMatchAllWordForms, ref findFormat, ref findWrap, ref findCase, ref findFindText, ref findReplaceText, ref findReplace, ref findMatchCase, ref findMatchWholeWord, ref findMatchWildcards);
+                            boldTextFound = rangeSelection.Find.Execute(ref findFind, ref findMatchCase, ref findMatchWholeWord, ref findMatchWildcards, ref findMatchSoungLike, ref findMatchAllWordForms, ref findFormat, ref findWrap, ref findCase, ref findFindText, ref findReplaceText, ref findReplace, ref findMatchCase, ref findMatchWholeWord, ref findMatchWildcards);
                             /* If the first instance of bold highlighted text is found then we need to check if it is a new line and if so we need the next one */
-                            if (search1)
+                            if (boldTextFound)
                             {
                                 /* Checks if the range between the start of the found bold text is a new line (invalid) and if so continue the search */
 
-                                if (rangeSelection.Text == Convert.ToString("\r"))
+                                if (rangeSelection.Text == "\r")
                                 {
                                     newLine = true;
                                     int newStart = rangeSelection.Start;
@@ -737,7 +737,7 @@ namespace Lormevik.BreezePanel.AddIn
                         };
 
                         /* If no bold heading or style above is found - try bold question */
-                        if (!search1)
+                        if (!boldTextFound)
                         {
                             // Searches the the text between the previous pages and the allocation for the last question
 
@@ -1006,7 +1006,7 @@ namespace Lormevik.BreezePanel.AddIn
                                 }
 
                                 /* Checks if the found bold text is a new line (invalid) and if so continue the search */
-                                if (rangeSelection.Text == Convert.ToString("\r"))
+                                if (rangeSelection.Text == "\r")
                                 {
                                     newLine = true;
                                     int newStart = rangeSelection.Start;
