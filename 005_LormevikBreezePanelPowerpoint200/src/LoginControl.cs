@@ -614,7 +614,7 @@ namespace Lormevik.BreezePanel.Powerpoint2007
         {
             // Key code 13 is Enter; the button, the server box, the username box and the password
             // box all start a sign-in on it.
-            if (e.KeyValue == 13)
+            if (e.KeyCode == Keys.Enter)
             {
                 SignIn();
             }
@@ -623,7 +623,7 @@ namespace Lormevik.BreezePanel.Powerpoint2007
         //pressing Enter causes the sign in else the wrong event is beraking previous behavior
         private void textBoxServer_KeyDown(object sender, KeyEventArgs e)
         {
-            if (e.KeyValue == 13)
+            if (e.KeyCode == Keys.Enter)
             {
                 SignIn();
             }
@@ -632,7 +632,7 @@ namespace Lormevik.BreezePanel.Powerpoint2007
         //pressing Enter causes the sign in else the wrong event is beraking previous behavior
         private void textBoxUsername_KeyDown(object sender, KeyEventArgs e)
         {
-            if (e.KeyValue == 13)
+            if (e.KeyCode == Keys.Enter)
             {
                 SignIn();
             }
@@ -641,7 +641,7 @@ namespace Lormevik.BreezePanel.Powerpoint2007
         //pressing Enter causes the sign in
         private void textBoxPassword_KeyDown(object sender, KeyEventArgs e)
         {
-            if (e.KeyValue == 13)
+            if (e.KeyCode == Keys.Enter)
             {
                 SignIn();
             }
