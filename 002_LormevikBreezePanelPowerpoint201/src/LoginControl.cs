@@ -630,7 +630,7 @@ namespace Lormevik.BreezePanel.Powerpoint2013
         {
             // A KeyValue of 13 is the Enter key. Each input's KeyDown handler starts sign-in on
             // Enter.
-            if (e.KeyValue == 13)
+            if (e.KeyCode == Keys.Enter)
             {
                 this.SignIn();
             }
@@ -638,7 +638,7 @@ namespace Lormevik.BreezePanel.Powerpoint2013
 
         private void textBoxServer_KeyDown(object sender, KeyEventArgs e)
         {
-            if (e.KeyValue == 13)
+            if (e.KeyCode == Keys.Enter)
             {
                 this.SignIn();
             }
@@ -646,7 +646,7 @@ namespace Lormevik.BreezePanel.Powerpoint2013
 
         private void textBoxUsername_KeyDown(object sender, KeyEventArgs e)
         {
-            if (e.KeyValue == 13)
+            if (e.KeyCode == Keys.Enter)
             {
                 this.SignIn();
             }
@@ -654,7 +654,7 @@ namespace Lormevik.BreezePanel.Powerpoint2013
 
         private void textBoxPassword_KeyDown(object sender, KeyEventArgs e)
         {
-            if (e.KeyValue == 13)
+            if (e.KeyCode == Keys.Enter)
             {
                 this.SignIn();
             }
