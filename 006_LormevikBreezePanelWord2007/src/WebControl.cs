@@ -126,12 +126,12 @@ namespace Lormevik.BreezePanel.Word2007
 
         public string GetPanelDocumentUrl()
         {
-            object obj2 = this.BetterWebBrowserControl.Document.InvokeScript("GetDocumentUrl");
-            if (obj2 == null)
+            object result = this.BetterWebBrowserControl.Document.InvokeScript("GetDocumentUrl");
+            if (result == null)
             {
                 return string.Empty;
             }
-            return obj2.ToString();
+            return result.ToString();
         }
 
         public int GetWordCount()
@@ -163,12 +163,12 @@ namespace Lormevik.BreezePanel.Word2007
                 string providerName = HttpUtility.UrlEncode(EncryptionManager.EncryptSHA512(trustedProviderName));
                 string tokenUrl = HttpUtility.UrlEncode(EncryptionManager.EncryptSHA512(serviceTokenUrl));
                 string party = HttpUtility.UrlEncode(EncryptionManager.EncryptSHA512(relyingParty));
-                string collection = "Server" + "=" + server + "&" + "Username" + "=" + userName + "&" + "Password" + "=" + passWord + "&" + "Version" + "=" + version + "&" + "ProviderName" + "=" + providerName + "&" + "ServiceTokenUrl" + "=" + tokenUrl + "&" + "RelyingParty" + "=" + party;
+                string formData = "Server" + "=" + server + "&" + "Username" + "=" + userName + "&" + "Password" + "=" + passWord + "&" + "Version" + "=" + version + "&" + "ProviderName" + "=" + providerName + "&" + "ServiceTokenUrl" + "=" + tokenUrl + "&" + "RelyingParty" + "=" + party;
 
                 if (string.IsNullOrEmpty(trustedProviderName) || trustedProviderName.ToLower() == "forms")
                 {
 
-                    this.BetterWebBrowserControl.Navigate(url, null, System.Text.Encoding.UTF8.GetBytes(collection), "Content-Type: application/x-www-form-urlencoded\r\n");
+                    this.BetterWebBrowserControl.Navigate(url, null, System.Text.Encoding.UTF8.GetBytes(formData), "Content-Type: application/x-www-form-urlencoded\r\n");
                 }
                 else
                 {
@@ -220,9 +220,8 @@ namespace Lormevik.BreezePanel.Word2007
                 this.BetterWebBrowserControl.DocumentCompleted += this.BetterWebBrowserControl_DocumentCompleted;
                 this.BetterWebBrowserControl.ObjectForScripting = this;
             }
-            catch (Exception exception1)
+            catch (Exception exception)
             {
-                Exception exception = exception1;
                 MessageBox.Show(exception.Message, "Breeze Panel");
             }
         }
@@ -673,7 +672,7 @@ namespace Lormevik.BreezePanel.Word2007
                     if (!originalSelectionFormattedAsHeading)
                     {
                         bool found = false;
-                        Range findRange2 = goToRange;
+                        Range boldSearchRange = goToRange;
                         bool findParagraphMarker = false;
                         int goToStart = goToRange.Start;
                         object mathFound = true;
@@ -684,11 +683,11 @@ namespace Lormevik.BreezePanel.Word2007
                         object Move = WdMovementType.wdMove;
                         do
                         {
-                            findRange2.Find.Font.Bold = -1;
-                            findRange2.Find.Forward = false;
-                            findRange2.Find.IgnoreSpace = true;
+                            boldSearchRange.Find.Font.Bold = -1;
+                            boldSearchRange.Find.Forward = false;
+                            boldSearchRange.Find.IgnoreSpace = true;
 
-                            found = findRange2.Find.Execute(ref Nullstr, ref Nullstr, ref Nullstr, ref Nullstr, ref Nullstr, ref Nullstr, ref notMatchCase, ref matchWrap, ref mathFound, ref Nullstr, ref Nullstr, ref Nullstr, ref Nullstr, ref Nullstr, ref Nullstr);
+                            found = boldSearchRange.Find.Execute(ref Nullstr, ref Nullstr, ref Nullstr, ref Nullstr, ref Nullstr, ref Nullstr, ref notMatchCase, ref matchWrap, ref mathFound, ref Nullstr, ref Nullstr, ref Nullstr, ref Nullstr, ref Nullstr, ref Nullstr);
 
                             if (!found)
                             {
@@ -696,17 +695,17 @@ namespace Lormevik.BreezePanel.Word2007
                             }
                             else
                             {
-                                if (findRange2.Text == "\r")
+                                if (boldSearchRange.Text == "\r")
                                 {
                                     findParagraphMarker = true;
-                                    int goToEnd = findRange2.Start;
-                                    findRange2.Start = goToStart;
-                                    findRange2.End = goToEnd;
+                                    int goToEnd = boldSearchRange.Start;
+                                    boldSearchRange.Start = goToStart;
+                                    boldSearchRange.End = goToEnd;
                                 }
                                 else //found a result
                                 {
                                     findParagraphMarker = false;
-                                    findRange2.Select();
+                                    boldSearchRange.Select();
                                     Globals.ThisAddIn.Application.ActiveWindow.Selection.MoveLeft(ref Unit2, ref Count2, ref Move);
                                     Globals.ThisAddIn.Application.ActiveWindow.Selection.SetRange(Globals.ThisAddIn.Application.ActiveWindow.Selection.Range.Start, originalSelection.End);
                                     Globals.ThisAddIn.Application.ActiveWindow.Selection.Select();
@@ -799,12 +798,12 @@ namespace Lormevik.BreezePanel.Word2007
 
         public string GetUnsavedAllocationControlIds()
         {
-            object obj2 = this.BetterWebBrowserControl.Document.InvokeScript("GetUnsavedAllocationControlIds");
-            if (obj2 == null)
+            object result = this.BetterWebBrowserControl.Document.InvokeScript("GetUnsavedAllocationControlIds");
+            if (result == null)
             {
                 return string.Empty;
             }
-            return obj2.ToString();
+            return result.ToString();
         }
 
         public void UpdateAllocation(string controlId, string title, string oldEmail, string newEmail)

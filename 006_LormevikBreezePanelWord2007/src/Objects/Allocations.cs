@@ -111,7 +111,7 @@ namespace Lormevik.BreezePanel.Word2007.Objects
                 // If you are already inside an allocation, you can then only create sub allocations
                 if (selectionContentControl.ParentContentControl != null && selectionContentControl.ParentContentControl.Tag != null && selectionContentControl.ParentContentControl.Tag.Contains("Allocation_"))
                 {
-                    return string.Format("Creating an allocation inside a sub-allocation is not allowed.");
+                    return "Creating an allocation inside a sub-allocation is not allowed.";
                 }
 
                 // You need to be specified as an editor in the parent allocation to add subs
@@ -120,7 +120,7 @@ namespace Lormevik.BreezePanel.Word2007.Objects
                 // The document owner passes even without an editor entry on the parent allocation.
                 if (!isDocumentOwner && editor == null)
                 {
-                    return string.Format("You do not have permission to allocate in this section.");
+                    return "You do not have permission to allocate in this section.";
                 }
                 // For example, a parent tagged "Allocation_{id}" yields "sub-allocation_{id}", so
                 // the parent's Guid text follows the new prefix.

@@ -33,13 +33,13 @@ namespace Lormevik.BreezePanel.Word2007.UtilWord
         // a one-line selection from one that spans lines.
         int selectionRowIndex = (int)rng.get_Information(WdInformation.wdFirstCharacterLineNumber);
         Globals.ThisAddIn.Application.ActiveWindow.Selection.Collapse(ref direction);
-        int selectionRowIndex2 = (int)Globals.ThisAddIn.Application.ActiveWindow.Selection.Range.get_Information(WdInformation.wdFirstCharacterLineNumber);
+        int selectionEndRowIndex = (int)Globals.ThisAddIn.Application.ActiveWindow.Selection.Range.get_Information(WdInformation.wdFirstCharacterLineNumber);
         
         // go back to original selection after getting line number of selection's end
         rng.Select();
         
         // For a multi-line selection, the text runs from its start to the end of that first line.
-        if (selectionRowIndex != selectionRowIndex2)
+        if (selectionRowIndex != selectionEndRowIndex)
         {
           object directionObj = WdCollapseDirection.wdCollapseStart;
           object unit = WdUnits.wdLine;
@@ -64,7 +64,7 @@ namespace Lormevik.BreezePanel.Word2007.UtilWord
           {
             originalSelection = originalSelection.Substring(0, originalSelection.Substring(4).IndexOf('.') + 4);
           }
-          else if (selectionRowIndex == selectionRowIndex2)
+          else if (selectionRowIndex == selectionEndRowIndex)
           {
             // Without such a dot, a one-line selection keeps its full text, while a multi-line one
             // keeps its first-line text.
