@@ -13,22 +13,22 @@ namespace Lormevik.Breeze.Encrypt
             Byte[] encryptedBytes = null;
 
             UTF8Encoding UTFEncoder = new UTF8Encoding();
-            SHA512CryptoServiceProvider SHa5CSP = new SHA512CryptoServiceProvider();
+            SHA512CryptoServiceProvider SHA512Provider = new SHA512CryptoServiceProvider();
 
             //salt derived from the SHA512 hash of the key
-            byte[] salt = SHa5CSP.ComputeHash(UTFEncoder.GetBytes(SecureSettings.GetSha512EncryptKey()));
+            byte[] salt = SHA512Provider.ComputeHash(UTFEncoder.GetBytes(SecureSettings.GetSha512EncryptKey()));
 
             //PasswordDeriveBytes derives the key and IV from the secret key and salt
             PasswordDeriveBytes key = new PasswordDeriveBytes(SecureSettings.GetSha512EncryptKey(), salt);
 
             //Create an instance of the Rijndael algorithm
-            RijndaelManaged RijndCSP = new RijndaelManaged();
+            RijndaelManaged RijndaelProvider = new RijndaelManaged();
 
             Byte[] sourceBytes = System.Text.Encoding.Unicode.GetBytes(sourceString);
             try
             {
                 //Create an instance of the encryptor using our secure key
-                ICryptoTransform Encryptor = RijndCSP.CreateEncryptor(key.GetBytes(32), key.GetBytes(16));
+                ICryptoTransform Encryptor = RijndaelProvider.CreateEncryptor(key.GetBytes(32), key.GetBytes(16));
 
                 //Create a MemoryStream where the encrypted text will be stored
                 MemoryStream memoryStream = new MemoryStream();
@@ -54,8 +54,8 @@ namespace Lormevik.Breeze.Encrypt
             finally
             {
                 //Clear the keys
-                RijndCSP.Clear();
-                SHa5CSP.Clear();
+                RijndaelProvider.Clear();
+                SHA512Provider.Clear();
 
             }
             //Convert the bytes to base64 and return string
@@ -110,21 +110,21 @@ namespace Lormevik.Breeze.Encrypt
                 int decryptedCount = 0;
 
                 UTF8Encoding UTFEncoder = new UTF8Encoding();
-                SHA512CryptoServiceProvider SHa5CSP = new SHA512CryptoServiceProvider();
+                SHA512CryptoServiceProvider SHA512Provider = new SHA512CryptoServiceProvider();
 
                 //salt derived from the SHA512 hash of the key
-                byte[] salt = SHa5CSP.ComputeHash(UTFEncoder.GetBytes(SecureSettings.GetSha512EncryptKey()));
+                byte[] salt = SHA512Provider.ComputeHash(UTFEncoder.GetBytes(SecureSettings.GetSha512EncryptKey()));
                 //PasswordDeriveBytes derives the key and IV from the secret key and salt
 
                 PasswordDeriveBytes key = new PasswordDeriveBytes(SecureSettings.GetSha512EncryptKey(), salt);
 
                 //Create an instance of the Rijndael algorithm
-                RijndaelManaged RijndCSP = new RijndaelManaged();
+                RijndaelManaged RijndaelProvider = new RijndaelManaged();
 
                 //Convert the source string from base64 to byte
                 Byte[] sourceBytes = Convert.FromBase64String(encryptedString);
 
-                ICryptoTransform Decryptor = RijndCSP.CreateDecryptor(key.GetBytes(32), key.GetBytes(16));
+                ICryptoTransform Decryptor = RijndaelProvider.CreateDecryptor(key.GetBytes(32), key.GetBytes(16));
                 MemoryStream memoryStream = new MemoryStream(sourceBytes);
                 CryptoStream decryptStream = new CryptoStream(memoryStream, Decryptor, CryptoStreamMode.Read);
 
@@ -134,8 +134,8 @@ namespace Lormevik.Breeze.Encrypt
                 memoryStream.Close();
                 decryptStream.Close();
                 decryptStream.Clear();
-                RijndCSP.Clear();
-                SHa5CSP.Clear();
+                RijndaelProvider.Clear();
+                SHA512Provider.Clear();
                 decryptedString = System.Text.Encoding.Unicode.GetString(decryptedBytes, 0, decryptedCount);
                 return decryptedString;
             }
@@ -221,24 +221,24 @@ namespace Lormevik.Breeze.Encrypt
                 MD5CryptoServiceProvider MD5Provider = new MD5CryptoServiceProvider();
                 Byte[] keyHash = MD5Provider.ComputeHash(
                     UTFEncoder.GetBytes(password));
-                TripleDESCryptoServiceProvider encryptor = new TripleDESCryptoServiceProvider();
+                TripleDESCryptoServiceProvider decryptor = new TripleDESCryptoServiceProvider();
 
                 //Store the secret key, mode, and padding
-                encryptor.Key = keyHash;
-                encryptor.Mode = CipherMode.ECB;
-                encryptor.Padding = PaddingMode.PKCS7;
+                decryptor.Key = keyHash;
+                decryptor.Mode = CipherMode.ECB;
+                decryptor.Padding = PaddingMode.PKCS7;
 
                 Byte[] sourceBytes = Convert.FromBase64String(encryptedString);
                 //Perform the decryption
                 try
                 {
-                    ICryptoTransform Transform = encryptor.CreateDecryptor();
+                    ICryptoTransform Transform = decryptor.CreateDecryptor();
                     decryptedBytes = Transform.TransformFinalBlock(
                         sourceBytes, 0, sourceBytes.Length);
                 }
                 finally
                 {
-                    encryptor.Clear();
+                    decryptor.Clear();
                     MD5Provider.Clear();
                 }
                 //Convert and return the decrypted data
@@ -246,7 +246,7 @@ namespace Lormevik.Breeze.Encrypt
             }
             catch
             {
-                throw new Exception(string.Format("Unable to decrypt string"));
+                throw new Exception("Unable to decrypt string");
             }
         }
     }
