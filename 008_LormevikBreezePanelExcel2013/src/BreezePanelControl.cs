@@ -22,7 +22,7 @@ namespace Lormevik.BreezePanel.Excel2013
             this.InitializeComponent();      
 
             this.loginControl.Login += new LoginControl.LoginEventHandler(this.loginControl_Login);
-            this.webControl.LoginSuccess += new WebControl.LoginSuccessEventHandler(this.loginControl_LoginSuccess);
+            this.webControl.LoginSuccess += new WebControl.LoginSuccessEventHandler(this.webControl_LoginSuccess);
             this.webControl.LoginFailed += new WebControl.LoginFailedEventHandler(this.webControl_LoginFailed);
             this.webControl.DisplayTrustedProviders += new WebControl.DisplayTrustedProvidersEventHandler(this.webControl_DisplayTrustedProviders);
             this.webControl.Visible = false;
@@ -118,7 +118,7 @@ namespace Lormevik.BreezePanel.Excel2013
             return versionAttribute.InformationalVersion;
         }
 
-        void loginControl_LoginSuccess(string isNtlm)
+        void webControl_LoginSuccess(string isNtlm)
         {
 
             AuthenticationSettings.Default.BreezeAuthIsNtlm = isNtlm.ToLower();

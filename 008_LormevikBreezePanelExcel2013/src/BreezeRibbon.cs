@@ -18,7 +18,7 @@ namespace Lormevik.BreezePanel.Excel2013 {
                     // With nothing pending, the OK/Cancel prompt is skipped and the pane reopens
                     // directly.
                     if (Globals.ThisAddIn.SaveRequired) {
-                        saveSucessfull = System.Windows.Forms.MessageBox.Show(String.Format("If you continue without saving your allocation changes will be lost.") ,
+                        saveSucessfull = System.Windows.Forms.MessageBox.Show("If you continue without saving your allocation changes will be lost." ,
                                                                               "Breeze Panel" ,
                                                                               System.Windows.Forms.MessageBoxButtons.OKCancel) ==
                                          System.Windows.Forms.DialogResult.OK;

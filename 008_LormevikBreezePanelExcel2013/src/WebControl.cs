@@ -148,7 +148,7 @@ namespace Lormevik.BreezePanel.Excel2013
         var encServiceTokenUrl = HttpUtility.UrlEncode(EncryptionManager.EncryptSHA512(serviceTokenUrl));
         var encRelyingParty = HttpUtility.UrlEncode(EncryptionManager.EncryptSHA512(relyingParty));
 
-        string queryString = "Server" + "=" + encSpUrl +
+        string formData = "Server" + "=" + encSpUrl +
           "&" + "Username" + "=" + encUsername +
           "&" + "Password" + "=" + encPassword +
           "&" + "Version" + "=" + encVersion +
@@ -158,7 +158,7 @@ namespace Lormevik.BreezePanel.Excel2013
 
         if (string.IsNullOrEmpty(trustedProviderName) ||
           trustedProviderName.ToLower() == "forms")
-          BetterWebBrowserControl.Navigate(spLoginUrl, null, System.Text.Encoding.UTF8.GetBytes(queryString), "Content-Type: application/x-www-form-urlencoded\r\n");
+          BetterWebBrowserControl.Navigate(spLoginUrl, null, System.Text.Encoding.UTF8.GetBytes(formData), "Content-Type: application/x-www-form-urlencoded\r\n");
         else
         {
           string url = string.Empty;
@@ -379,10 +379,10 @@ namespace Lormevik.BreezePanel.Excel2013
     {
       if (BetterWebBrowserControl != null)
       {
-        object o = BetterWebBrowserControl.Document.InvokeScript("GetDocumentUrl");
-        if (o == null)
+        object result = BetterWebBrowserControl.Document.InvokeScript("GetDocumentUrl");
+        if (result == null)
           return string.Empty;
-        return o.ToString();
+        return result.ToString();
       }
 
       return string.Empty;
@@ -402,8 +402,8 @@ namespace Lormevik.BreezePanel.Excel2013
 
     public void DocumentChange(string url)
     {
-      object[] o = new object[] { url };
-      BetterWebBrowserControl.Document.InvokeScript("DocumentChange", o);
+      object[] args = new object[] { url };
+      BetterWebBrowserControl.Document.InvokeScript("DocumentChange", args);
     }
     #endregion
 
@@ -411,10 +411,10 @@ namespace Lormevik.BreezePanel.Excel2013
 
     public string GetUnsavedAllocationControlIds()
     {
-      object o = BetterWebBrowserControl.Document.InvokeScript("GetUnsavedAllocationControlIds");
-      if (o == null)
+      object result = BetterWebBrowserControl.Document.InvokeScript("GetUnsavedAllocationControlIds");
+      if (result == null)
         return string.Empty;
-      return o.ToString();
+      return result.ToString();
     }
     #endregion
 
@@ -632,8 +632,8 @@ namespace Lormevik.BreezePanel.Excel2013
     {
       try
       {
-        Microsoft.Office.Interop.Excel.Worksheet s = (Microsoft.Office.Interop.Excel.Worksheet)Globals.ThisAddIn.Application.ActiveSheet;
-        return (int)Globals.ThisAddIn.Application.WorksheetFunction.CountA(s.Cells);
+        Microsoft.Office.Interop.Excel.Worksheet worksheet = (Microsoft.Office.Interop.Excel.Worksheet)Globals.ThisAddIn.Application.ActiveSheet;
+        return (int)Globals.ThisAddIn.Application.WorksheetFunction.CountA(worksheet.Cells);
       }
       catch (Exception)
       {
