@@ -22,7 +22,7 @@ namespace Lormevik.BreezePanel.Shared
 				{
 					System.Diagnostics.FileVersionInfo compInfo = System.Diagnostics.FileVersionInfo.GetVersionInfo(ofcPath);
 					// Gives the enum name and file version, for example "Excel 16.0.1234.1000".
-					ofcVersion = string.Format("{0} {1}", component.ToString(), compInfo.FileVersion);
+					ofcVersion = string.Format("{0} {1}", component, compInfo.FileVersion);
 				}
 				catch
 				{
@@ -35,14 +35,14 @@ namespace Lormevik.BreezePanel.Shared
 		/// Returns the Path to an Office Component
 		/// by querying the registry
 		/// </summary>
-		private static string GetComponentPath(OfficeComponent _component)
+		private static string GetComponentPath(OfficeComponent component)
 		{
 			string strPath = string.Empty;
 			string strFile = string.Empty;
 
 			// Any other enum value leaves the file name empty, so the lookup targets the App Paths
 			// key itself.
-			switch (_component)
+			switch (component)
 			{
 				case OfficeComponent.Word:
 					strFile = "winword.exe";
