@@ -29,7 +29,7 @@ namespace Lormevik.BreezePanel.Word2013
       InitializeComponent();
 
       loginControl.Login += new LoginControl.LoginEventHandler(loginControl_Login);
-      webControl.LoginSuccess += new WebControl.LoginSuccessEventHandler(loginControl_LoginSuccess);
+      webControl.LoginSuccess += new WebControl.LoginSuccessEventHandler(webControl_LoginSuccess);
       webControl.LoginFailed += new WebControl.LoginFailedEventHandler(webControl_LoginFailed);
       webControl.DisplayTrustedProviders += new WebControl.DisplayTrustedProvidersEventHandler(webControl_DisplayTrustedProviders);
       webControl.Visible = false;
@@ -114,7 +114,7 @@ namespace Lormevik.BreezePanel.Word2013
       webControl.LoadWeb(loginControl.ServerUrl, loginControl.Username, loginControl.Password, version, loginControl.TrustedProviderName, loginControl.ServiceTokenUrl, loginControl.RelyingParty);
 
       // For a trusted provider other than "forms", the web view is shown at once; forms and NTLM
-      // logins keep the login form up until loginControl_LoginSuccess swaps them.
+      // logins keep the login form up until webControl_LoginSuccess swaps them.
       if (!string.IsNullOrEmpty(loginControl.TrustedProviderName) && loginControl.TrustedProviderName.ToLower() != "forms")
       {
         loginControl.Visible = false;
@@ -122,7 +122,7 @@ namespace Lormevik.BreezePanel.Word2013
       }
     }
 
-    private void loginControl_LoginSuccess(string isNtlm)
+    private void webControl_LoginSuccess(string isNtlm)
     {
       // The flag is stored in lower case so the constructor's comparison with "false" matches, and
       // forms credentials are saved only for a non-NTLM login.

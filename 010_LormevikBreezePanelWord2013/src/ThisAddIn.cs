@@ -509,8 +509,8 @@ namespace Lormevik.BreezePanel.Word2013
 			{
 				if (isBreezeDocument)
 				{
-					object o = WdEditorType.wdEditorEveryone;
-					document.DeleteAllEditableRanges(ref o);
+					object everyone = WdEditorType.wdEditorEveryone;
+					document.DeleteAllEditableRanges(ref everyone);
 				}
 
 				this._vstoDoc = document.GetVstoObject();

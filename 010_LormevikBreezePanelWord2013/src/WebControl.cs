@@ -61,25 +61,25 @@ namespace Lormevik.BreezePanel.Word2013
             try
             {
                 var url = serverUrl + "/_layouts/Lormevik.BreezePanel/Login.aspx";
-                var s = HttpUtility.UrlEncode(EncryptionManager.EncryptSHA512(serverUrl));
-                var u = HttpUtility.UrlEncode(EncryptionManager.EncryptSHA512(username));
-                var p = HttpUtility.UrlEncode(EncryptionManager.EncryptSHA512(password));
-                var v = HttpUtility.UrlEncode(EncryptionManager.EncryptSHA512(addInVersion));
-                var pv = HttpUtility.UrlEncode(EncryptionManager.EncryptSHA512(trustedProviderName));
-                var stu = HttpUtility.UrlEncode(EncryptionManager.EncryptSHA512(serviceTokenUrl));
-                var rp = HttpUtility.UrlEncode(EncryptionManager.EncryptSHA512(relyingParty));
+                var encryptedServerUrl = HttpUtility.UrlEncode(EncryptionManager.EncryptSHA512(serverUrl));
+                var encryptedUsername = HttpUtility.UrlEncode(EncryptionManager.EncryptSHA512(username));
+                var encryptedPassword = HttpUtility.UrlEncode(EncryptionManager.EncryptSHA512(password));
+                var encryptedVersion = HttpUtility.UrlEncode(EncryptionManager.EncryptSHA512(addInVersion));
+                var encryptedProviderName = HttpUtility.UrlEncode(EncryptionManager.EncryptSHA512(trustedProviderName));
+                var encryptedServiceTokenUrl = HttpUtility.UrlEncode(EncryptionManager.EncryptSHA512(serviceTokenUrl));
+                var encryptedRelyingParty = HttpUtility.UrlEncode(EncryptionManager.EncryptSHA512(relyingParty));
 
-                var query = "Server" + "=" + s +
-                    "&" + "Username" + "=" + u +
-                    "&" + "Password" + "=" + p +
-                    "&" + "Version" + "=" + v +
-                    "&" + "ProviderName" + "=" + pv +
-                    "&" + "ServiceTokenUrl" + "=" + stu +
-                    "&" + "RelyingParty" + "=" + rp;
+                var formData = "Server" + "=" + encryptedServerUrl +
+                    "&" + "Username" + "=" + encryptedUsername +
+                    "&" + "Password" + "=" + encryptedPassword +
+                    "&" + "Version" + "=" + encryptedVersion +
+                    "&" + "ProviderName" + "=" + encryptedProviderName +
+                    "&" + "ServiceTokenUrl" + "=" + encryptedServiceTokenUrl +
+                    "&" + "RelyingParty" + "=" + encryptedRelyingParty;
 
                 if (string.IsNullOrEmpty(trustedProviderName) || trustedProviderName.ToLower() == "forms")
                 {
-                    this.BetterWebBrowserControl.Navigate(url, null, System.Text.Encoding.UTF8.GetBytes(query), "Content-Type: application/x-www-form-urlencoded\r\n");
+                    this.BetterWebBrowserControl.Navigate(url, null, System.Text.Encoding.UTF8.GetBytes(formData), "Content-Type: application/x-www-form-urlencoded\r\n");
                 }
                 else
                 {
@@ -92,8 +92,8 @@ namespace Lormevik.BreezePanel.Word2013
                     }
                     else
                     {
-                        var cook = this.BetterWebBrowserControl.Document.Cookie;
-                        var browserCookie = cook.Split(';');
+                        var cookieString = this.BetterWebBrowserControl.Document.Cookie;
+                        var browserCookie = cookieString.Split(';');
                         var fedAuth = browserCookie.FirstOrDefault(x => x.Contains("FedAuth"));
 
                         if (fedAuth == null)
@@ -143,8 +143,8 @@ namespace Lormevik.BreezePanel.Word2013
             }
             else if (this.BetterWebBrowserControl.Document.Url.ToString().ToLower().Contains("_trust/login.aspx"))
             {
-                var cook = this.BetterWebBrowserControl.Document.Cookie ?? string.Empty;
-                var browserCookie = cook.Split(';');
+                var cookieString = this.BetterWebBrowserControl.Document.Cookie ?? string.Empty;
+                var browserCookie = cookieString.Split(';');
                 var breezeServerUrl = browserCookie.FirstOrDefault(x => x.Contains("BreezeServerUrl"));
                 var breezeServer = string.Empty;
                 if (!string.IsNullOrEmpty(breezeServerUrl))
@@ -218,9 +218,9 @@ namespace Lormevik.BreezePanel.Word2013
 
         public string GetBreezeUrl()
         {
-            var str = this.BetterWebBrowserControl.Url.ToString();
-            str = str.Substring(0, str.LastIndexOf('/'));
-            return str;
+            var breezeUrl = this.BetterWebBrowserControl.Url.ToString();
+            breezeUrl = breezeUrl.Substring(0, breezeUrl.LastIndexOf('/'));
+            return breezeUrl;
         }
 
         public string GetDocumentUrl()
@@ -406,30 +406,30 @@ namespace Lormevik.BreezePanel.Word2013
                     if (!isHeading)
                     {
                         var stop = false;
-                        x.Range tmp = pageUptoControlTag;
+                        x.Range boldSearchRange = pageUptoControlTag;
                         var enter = false;
                         int bookmarkStart = pageUptoControlTag.Start;
 
                         do
                         {
-                            tmp.Find.Font.Bold = -1;
-                            tmp.Find.Forward = false;
-                            tmp.Find.IgnoreSpace = true;
-                            stop = tmp.Find.Execute(Format: true, Wrap: WdFindWrap.wdFindStop, Forward: false);
+                            boldSearchRange.Find.Font.Bold = -1;
+                            boldSearchRange.Find.Forward = false;
+                            boldSearchRange.Find.IgnoreSpace = true;
+                            stop = boldSearchRange.Find.Execute(Format: true, Wrap: WdFindWrap.wdFindStop, Forward: false);
                             if (!stop)
                             {
                                 break;
                             }
-                            if (tmp.Text == "\r")
+                            if (boldSearchRange.Text == "\r")
                             {
                                 enter = true;
-                                var currentBookmarkEnd = tmp.Start;
-                                tmp.Start = bookmarkStart;
-                                tmp.End = currentBookmarkEnd;
+                                var currentBookmarkEnd = boldSearchRange.Start;
+                                boldSearchRange.Start = bookmarkStart;
+                                boldSearchRange.End = currentBookmarkEnd;
                             }
                             else
                             {
-                                tmp.Select();
+                                boldSearchRange.Select();
                                 enter = false;
                                 Globals.ThisAddIn.Application.ActiveWindow.Selection.MoveLeft(WdUnits.wdSentence, 1, WdMovementType.wdMove);
                                 Globals.ThisAddIn.Application.ActiveWindow.Selection.SetRange(Globals.ThisAddIn.Application.ActiveWindow.Selection.Range.Start, userSelection.End);
@@ -443,12 +443,12 @@ namespace Lormevik.BreezePanel.Word2013
                             Globals.ThisAddIn.Application.ActiveWindow.Selection.SetRange(Globals.ThisAddIn.Application.ActiveWindow.Selection.Range.Start, userSelection.End);
                             pageUptoControlTag = Globals.ThisAddIn.Application.ActiveWindow.Selection.Range;
 
-                            bool findttext = false;
+                            bool questionFound = false;
                             x.Range textFind = pageUptoControlTag;
                             textFind.Find.Forward = false;
                             textFind.Find.Text = "?";
-                            findttext = textFind.Find.Execute(FindText: "?", MatchCase: false, Forward: false);
-                            if (findttext)
+                            questionFound = textFind.Find.Execute(FindText: "?", MatchCase: false, Forward: false);
+                            if (questionFound)
                             {
                                 textFind.Select();
                                 Globals.ThisAddIn.Application.ActiveWindow.Selection.MoveLeft(WdUnits.wdSentence, 1, WdMovementType.wdExtend);
@@ -541,29 +541,29 @@ namespace Lormevik.BreezePanel.Word2013
                         else
                         {
                             var foundNewLine = false;
-                            x.Range tmp = paraUptoControlTag;
+                            x.Range boldSearchRange = paraUptoControlTag;
                             var enter = false;
                             int bookmarkStart = paraUptoControlTag.Start;
                             do
                             {
-                                tmp.Find.Font.Bold = -1;
-                                tmp.Find.Forward = false;
-                                tmp.Find.IgnoreSpace = true;
-                                var found = tmp.Find.Execute(Format: true, Wrap: WdFindWrap.wdFindStop, Forward: false);
+                                boldSearchRange.Find.Font.Bold = -1;
+                                boldSearchRange.Find.Forward = false;
+                                boldSearchRange.Find.IgnoreSpace = true;
+                                var found = boldSearchRange.Find.Execute(Format: true, Wrap: WdFindWrap.wdFindStop, Forward: false);
                                 if (!found)
                                 {
                                     break;
                                 }
-                                if (tmp.Text == "\r")
+                                if (boldSearchRange.Text == "\r")
                                 {
                                     enter = true;
-                                    var bookmarkEnd = tmp.Start;
-                                    tmp.Start = bookmarkStart;
-                                    tmp.End = bookmarkEnd;
+                                    var bookmarkEnd = boldSearchRange.Start;
+                                    boldSearchRange.Start = bookmarkStart;
+                                    boldSearchRange.End = bookmarkEnd;
                                 }
                                 else
                                 {
-                                    tmp.Select();
+                                    boldSearchRange.Select();
                                     enter = false;
                                     foundNewLine = true;
                                 }
@@ -584,12 +584,12 @@ namespace Lormevik.BreezePanel.Word2013
                                 Globals.ThisAddIn.Application.ActiveWindow.Selection.SetRange(Globals.ThisAddIn.Application.ActiveWindow.Selection.Range.Start, userSelection.End);
                                 paraUptoControlTag = Globals.ThisAddIn.Application.ActiveWindow.Selection.Range;
 
-                                bool findttext = false;
+                                bool questionFound = false;
                                 x.Range textFind = paraUptoControlTag;
                                 textFind.Find.Forward = false;
                                 textFind.Find.Text = "?";
-                                findttext = textFind.Find.Execute(FindText: "?", MatchCase: false, Forward: false);
-                                if (findttext)
+                                questionFound = textFind.Find.Execute(FindText: "?", MatchCase: false, Forward: false);
+                                if (questionFound)
                                 {
                                     textFind.Select();
                                     Globals.ThisAddIn.Application.ActiveWindow.Selection.MoveLeft(WdUnits.wdSentence, 1, WdMovementType.wdExtend);
@@ -616,11 +616,11 @@ namespace Lormevik.BreezePanel.Word2013
 
         public string GetUnsavedAllocationControlIds()
         {
-            var chk = this.BetterWebBrowserControl.Document.InvokeScript("GetUnsavedAllocationControlIds");
-            if (chk == null)
+            var result = this.BetterWebBrowserControl.Document.InvokeScript("GetUnsavedAllocationControlIds");
+            if (result == null)
                 return string.Empty;
             else
-                return chk.ToString();
+                return result.ToString();
         }
 
         public void UnProtectDocument(string currentUserEmail)

@@ -80,7 +80,7 @@ namespace Lormevik.BreezePanel.Word2013.Objects
             {
                 // Covers controls inside the selection, whereas ParentContentControl only covers
                 // the one enclosing it.
-                if (selection.Range.ContentControls.Cast<ContentControl>().Any(contentControl1 => contentControl1.Tag != null && contentControl1.Tag.Contains("Allocation")))
+                if (selection.Range.ContentControls.Cast<ContentControl>().Any(control => control.Tag != null && control.Tag.Contains("Allocation")))
                 {
                     return "You are not allowed to allocate over an existing allocation";
                 }
@@ -92,7 +92,7 @@ namespace Lormevik.BreezePanel.Word2013.Objects
                 // allocation blocks a further allocation.
                 if (contentControl.ParentContentControl != null && contentControl.ParentContentControl.Tag != null && contentControl.ParentContentControl.Tag.Contains("Allocation_"))
                 {
-                    return string.Format("Creating an allocation inside a sub-allocation is not allowed.");
+                    return "Creating an allocation inside a sub-allocation is not allowed.";
                 }
 
                 Editor editor = UtilEditor.GetSafeEditor(contentControl.Range, currentUserEmail);
@@ -101,7 +101,7 @@ namespace Lormevik.BreezePanel.Word2013.Objects
                 // sub-allocate.
                 if (!isDocumentOwner && editor == null)
                 {
-                    return string.Format("You do not have permission to allocate in this section.");
+                    return "You do not have permission to allocate in this section.";
                 }
 
                 // Strips the "Allocation_" prefix, so "Allocation_abc" yields
@@ -128,7 +128,7 @@ namespace Lormevik.BreezePanel.Word2013.Objects
 
             string controlTitle = "Allocation_" + allocationId;
             // Editors.Add takes its argument by ref as an object, so the email is boxed here.
-            object object_type = teamMemberEmail;
+            object editorEmail = teamMemberEmail;
 
             ContentControl newContentControl;
            
@@ -148,7 +148,7 @@ namespace Lormevik.BreezePanel.Word2013.Objects
 
             try
             {
-                newContentControl.Range.Editors.Add(ref object_type);
+                newContentControl.Range.Editors.Add(ref editorEmail);
             }
             catch (Exception ex)
             {
@@ -156,7 +156,7 @@ namespace Lormevik.BreezePanel.Word2013.Objects
                 // contents too when they are still only the placeholder text.
                 newContentControl.Delete(newContentControl.Range.Text == teamMemberName + " please enter your answer here");
 
-                throw new Exception(string.Format("Cannot create allocation for team member '{0}'. {1}", object_type, ex.Message));
+                throw new Exception(string.Format("Cannot create allocation for team member '{0}'. {1}", editorEmail, ex.Message));
             }
             
             // Any change to allocations marks the add-in as needing a save.
@@ -236,7 +236,7 @@ namespace Lormevik.BreezePanel.Word2013.Objects
         /// </summary>
         public static void Update(Guid allocationId, string title, string oldEmail, string newEmail)
         {
-            object object_type = newEmail;
+            object editorEmail = newEmail;
             ContentControls contentControls = Globals.ThisAddIn.Application.ActiveDocument.SelectContentControlsByTag("Allocation_" + allocationId);
 
             foreach (ContentControl cc in contentControls)
@@ -283,15 +283,15 @@ namespace Lormevik.BreezePanel.Word2013.Objects
 
                     try
                     {
-                        Globals.ThisAddIn.Application.ActiveWindow.Selection.Editors.Add(ref object_type);
+                        Globals.ThisAddIn.Application.ActiveWindow.Selection.Editors.Add(ref editorEmail);
 
-                        newContentControl.Range.Editors.Add(ref object_type);
+                        newContentControl.Range.Editors.Add(ref editorEmail);
                     }
                     catch (Exception ex)
                     {
                         newContentControl.Delete(newContentControl.Range.Text == newEmail + " please enter your answer here");
 
-                        throw new Exception(string.Format("Cannot create allocation for team member '{0}'. {1}", object_type, ex.Message));
+                        throw new Exception(string.Format("Cannot create allocation for team member '{0}'. {1}", editorEmail, ex.Message));
                     }
                 }
 
