@@ -64,7 +64,7 @@ namespace Lormevik.BreezePanel.Excel2010.UtilExcel {
         /// </summary>
         public static bool IsDocumentProtected() {
             try {
-                Microsoft.Office.Tools.Excel.Workbook document = ((Workbook) Globals.ThisAddIn.Application.ActiveWorkbook).GetVstoObject();
+                Microsoft.Office.Tools.Excel.Workbook document = Globals.ThisAddIn.Application.ActiveWorkbook.GetVstoObject();
                 if (document.ProtectStructure) {
                     return true;
                 }
