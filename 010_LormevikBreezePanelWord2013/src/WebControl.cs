@@ -187,8 +187,8 @@ namespace Lormevik.BreezePanel.Word2013
         {
             this.BetterWebBrowserControl.Visible = true;
             var queryIndex = e.Url.IndexOf('?');
-            var uri = queryIndex >= 0 ? e.Url.Substring(0, queryIndex) : e.Url;
-            this.OnLoginFailed("Cannot navigate to " + uri);
+            var url = queryIndex >= 0 ? e.Url.Substring(0, queryIndex) : e.Url;
+            this.OnLoginFailed("Cannot navigate to " + url);
         }
 
         #endregion
@@ -269,9 +269,9 @@ namespace Lormevik.BreezePanel.Word2013
 
         public void DocumentChange(string url)
         {
-            object[] forArgs = new object[1];
-            forArgs[0] = url;
-            this.BetterWebBrowserControl.Document.InvokeScript("DocumentChange", forArgs);
+            object[] args = new object[1];
+            args[0] = url;
+            this.BetterWebBrowserControl.Document.InvokeScript("DocumentChange", args);
         }
 
         public string CanCreatePrivateOrExternalAllocation()
@@ -407,7 +407,7 @@ namespace Lormevik.BreezePanel.Word2013
                     {
                         var stop = false;
                         x.Range boldSearchRange = pageUptoControlTag;
-                        var enter = false;
+                        var newLine = false;
                         int bookmarkStart = pageUptoControlTag.Start;
 
                         do
@@ -422,7 +422,7 @@ namespace Lormevik.BreezePanel.Word2013
                             }
                             if (boldSearchRange.Text == "\r")
                             {
-                                enter = true;
+                                newLine = true;
                                 var currentBookmarkEnd = boldSearchRange.Start;
                                 boldSearchRange.Start = bookmarkStart;
                                 boldSearchRange.End = currentBookmarkEnd;
@@ -430,12 +430,12 @@ namespace Lormevik.BreezePanel.Word2013
                             else
                             {
                                 boldSearchRange.Select();
-                                enter = false;
+                                newLine = false;
                                 Globals.ThisAddIn.Application.ActiveWindow.Selection.MoveLeft(WdUnits.wdSentence, 1, WdMovementType.wdMove);
                                 Globals.ThisAddIn.Application.ActiveWindow.Selection.SetRange(Globals.ThisAddIn.Application.ActiveWindow.Selection.Range.Start, userSelection.End);
                                 Globals.ThisAddIn.Application.ActiveWindow.Selection.Select();
                             }
-                        } while (enter);
+                        } while (newLine);
 
                         if (!stop)
                         {
@@ -542,7 +542,7 @@ namespace Lormevik.BreezePanel.Word2013
                         {
                             var foundNewLine = false;
                             x.Range boldSearchRange = paraUptoControlTag;
-                            var enter = false;
+                            var newLine = false;
                             int bookmarkStart = paraUptoControlTag.Start;
                             do
                             {
@@ -556,7 +556,7 @@ namespace Lormevik.BreezePanel.Word2013
                                 }
                                 if (boldSearchRange.Text == "\r")
                                 {
-                                    enter = true;
+                                    newLine = true;
                                     var bookmarkEnd = boldSearchRange.Start;
                                     boldSearchRange.Start = bookmarkStart;
                                     boldSearchRange.End = bookmarkEnd;
@@ -564,10 +564,10 @@ namespace Lormevik.BreezePanel.Word2013
                                 else
                                 {
                                     boldSearchRange.Select();
-                                    enter = false;
+                                    newLine = false;
                                     foundNewLine = true;
                                 }
-                            } while (enter);
+                            } while (newLine);
 
                             if (foundNewLine)
                             {
